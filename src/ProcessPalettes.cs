@@ -14,7 +14,7 @@ public class ProcessPalettes : MonoBehaviour
 	/// <summary>
 	/// One voxel from an XYZI chunk: three coordinates and a 1-based palette index.
 	/// </summary>
-	private struct MagicaVoxelData
+	public struct MagicaVoxelData
 	{
 		public MagicaVoxelData(BinaryReader stream, bool subsample)
 		{
@@ -386,7 +386,7 @@ public class ProcessPalettes : MonoBehaviour
 	/// Reads a MagicaVoxel file: a "VOX " header and version, then chunks each with an id, a
 	/// content size and a child size.
 	/// </summary>
-	static MagicaVoxelData[] FromMagica(BinaryReader stream, ref List<Color> colorList)
+	public static MagicaVoxelData[] FromMagica(BinaryReader stream, ref List<Color> colorList)
 	{
 		ushort[] palette = null;
 

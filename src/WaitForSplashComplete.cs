@@ -67,7 +67,7 @@ public class WaitForSplashComplete : Singleton<WaitForSplashComplete>
 				}
 			} else {
 
-			if (loginForceTimeOut > 0) {
+			if (loginForceTimeOut > 0 && !signedInHandled) {
 					loginForceTimeOut -= Time.deltaTime;		
 				
 					// After 2 seconds it shows Signing in; below 6 seconds left it adds the count,

@@ -1,0 +1,54 @@
+// The developer tools' scene, built in code as Unity's editor would lay it out: the question data
+// the tools read, the thumbnail renderer, the copy-file writers and the screen grabbers.
+using System.IO;
+using UnityEngine;
+using static Host.SceneKit;
+
+namespace Host
+{
+    public class ToolsScene : SceneKit
+    {
+        public static ToolsScene Build()
+        {
+            ToolsScene s = new ToolsScene();
+            // The tools' hard-coded Windows paths are plain file names in the working folder here, so
+            // the question CSV they read is put there, and dataPath gets the folders they write into.
+            string csv = File.ReadAllText(Path.Combine(Resources.Root, "CelebQuestionsV3.csv"));
+            File.WriteAllText(@"C:\Users\devuser\Dropbox\CelebritySquares\Questions\CelebQuestionsV3.csv", csv);
+            File.WriteAllText(@"C:\Users\DevUser\Dropbox\CelebritySquares\Questions\CelebQuestionsV3.csv", csv);
+            Directory.CreateDirectory(Application.dataPath + "/CardTextures/Resources");
+            Directory.CreateDirectory(Application.dataPath + "/cardtextures/resources/Single");
+
+            GameObject root = Obj("ToolsScene", null, false);
+            Camera cam = Add<Camera>(Obj("MainCamera", root.transform));
+            Add<QuestionManager>(Obj("QuestionManager", root.transform));
+            Add<RoundManager>(Obj("RoundManager", root.transform));
+            Add<EncodeManager>(Obj("EncodeManager", root.transform));
+            ProcessPalettes palettes = Add<ProcessPalettes>(Obj("ProcessPalettes", root.transform));
+            palettes.ps = Particles("ThumbnailParticles", palettes.transform);
+            palettes.psPalette = Particles("PaletteParticles", palettes.transform);
+            palettes.doBigFile = true;
+            Add<CopyFiles>(Obj("CopyFiles", root.transform));
+            Add<SimpleScreenGrab>(Obj("SimpleScreenGrab", root.transform));
+
+            ScreenGrabManager2 grab = Add<ScreenGrabManager2>(Obj("ScreenGrabManager2", root.transform));
+            grab.viewCamera = cam;
+            grab.character = Obj("Character", root.transform);
+            GameObject canvas = Canvas("GrabCanvas", grab.transform, cam, false);
+            grab.guessyText = Label("GrabGuessyText", canvas.transform, "", 0, 800);
+            grab.titleText = Label("GrabTitle", canvas.transform, "", 0, 700);
+            grab.answerPatternText = Label("GrabAnswerPattern", canvas.transform, "", 0, -700);
+            for (int i = 0; i < 3; i++)
+            {
+                CluePanel cp = Add<CluePanel>(UI("GrabCluePanel" + i, canvas.transform, 0, 400 - i * 200, 1000, 180));
+                cp.clueIndex = i;
+                cp.smallText = Label("GrabClueText" + i, cp.transform, "");
+                cp.flagImage = Img("GrabClueFlag" + i, cp.transform);
+                grab.cluePanelList.Add(cp);
+                grab.clueCameraPosition.Add(Point("GrabCamPos" + i, root.transform, new Vector3(0, 8 + i, -25)));
+            }
+            root.SetActive(true);
+            return s;
+        }
+    }
+}

@@ -1,0 +1,79 @@
+using System;
+using System.IO;
+using System.Linq;
+using Host;
+using StandIn;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    /// <summary>
+    /// Runs the game's scene as host/ builds it, in a data folder of its own.
+    /// </summary>
+    public class TestKit
+    {
+        public readonly string DataPath;
+        public SceneKit Scene;
+
+        public TestKit(string dataPath = null)
+        {
+            DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
+        }
+
+        /// Starts the game and runs it until the curtains have opened on the round screen.
+        public TestKit Start(float seconds = 3f)
+        {
+            Engine.NewScene(DataPath);
+            Engine.RealTime = false;
+            Engine.ContentHost = "127.0.0.1:9";
+            Scene = GameScene.Build();
+            Engine.Run(seconds);
+            return this;
+        }
+
+        public string Do(string command) { return Program.Run(Scene, command); }
+        public string Show() { return Program.Show(Scene); }
+        public static GameObject Find(string name) { return Engine.Find(name); }
+        public static string Text(string name) { return Find(name).GetComponent<Text>().text; }
+        public static bool Active(string name) { return Find(name).activeInHierarchy; }
+
+        /// Opens the first topic and steps through the round tutorial that its first choice shows.
+        public TestKit PickTopic(int topic = 0)
+        {
+            Do("tap SelectTopic" + topic);
+            while (Singleton<TutorialManager>.Instance.tutorialActive)
+                Do("tap ButtonNextTutorial");
+            return this;
+        }
+
+        /// The card on the round screen that shows the given question.
+        public static string CardFor(string questionId)
+        {
+            return Singleton<RoundManager>.Instance.roundCards.First(c => c.questionID == questionId).name;
+        }
+
+        /// Opens the card of a question and passes the question tutorial.
+        public TestKit OpenCard(string questionId)
+        {
+            Do("tap " + CardFor(questionId));
+            while (Singleton<TutorialManager>.Instance.tutorialActive)
+                Do("tap ButtonNextTutorial");
+            return this;
+        }
+
+        /// Types a text on the keyboard, letter keys only.
+        public TestKit Type(string text)
+        {
+            foreach (char c in text.ToUpperInvariant())
+                if (c >= 'A' && c <= 'Z')
+                    Do("tap " + c);
+            return this;
+        }
+
+        public static GameManager.GameMode Mode { get { return Singleton<GameManager>.Instance.gameMode; } }
+    }
+}
