@@ -392,15 +392,6 @@ namespace Host
             gm.raycastList = List(roundCanvas.GetComponent<GraphicRaycaster>(), clueCanvas.GetComponent<GraphicRaycaster>(), keyCanvas.GetComponent<GraphicRaycaster>());
         }
 
-        static CluePanel SharePanel(string name, Transform parent, int index)
-        {
-            CluePanel cp = Add<CluePanel>(UI(name, parent, 0, 400 - index * 200, 1000, 180));
-            cp.clueIndex = index;
-            cp.smallText = Label(name + "Text", cp.transform, "");
-            cp.flagImage = Img(name + "Flag", cp.transform, null, -400);
-            return cp;
-        }
-
         static Cutscene Cutscene(string name, int index, Transform parent, CameraShake shake, Transform prefabs)
         {
             GameObject obj = Obj("Cutscene_" + name, parent, false);

@@ -153,6 +153,16 @@ namespace Host
             return a;
         }
 
+/// A clue panel of a share screen: text and flag, no buy button.
+        public static CluePanel SharePanel(string name, Transform parent, int index)
+        {
+            CluePanel cp = Add<CluePanel>(UI(name, parent, 0, 400 - index * 200, 1000, 180));
+            cp.clueIndex = index;
+            cp.smallText = Label(name + "Text", cp.transform, "");
+            cp.flagImage = Img(name + "Flag", cp.transform, null, -400);
+            return cp;
+        }
+
         public static List<T> List<T>(params T[] items)
         {
             return new List<T>(items);

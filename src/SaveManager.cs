@@ -100,9 +100,9 @@ public class SaveManager : Singleton<SaveManager> {
 				// Applied while resetting the managers and deleting local storage, then cleared,
 				// so the blank state can overwrite newer cloud values.
 				Cloud.forceSaveValuesTimeStampToOld = true;
+				ClueManager.Instance.SetTokenCount(CloudVariables.TokenCountCloud);
 				QuestionManager.Instance.ForceResetAnswerStatus();
 				if(dbg_sm) {Debug.Log("Local User Logout!!!! All Managers OK - setting manager data and refreshing");}
-				ClueManager.Instance.SetTokenCount(CloudVariables.TokenCountCloud);
 				QuestionManager.Instance.RefreshAnswerStatus();
 				RoundManager.Instance.RefreshRoundScreen();
 			}

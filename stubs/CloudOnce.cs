@@ -39,7 +39,8 @@ namespace Trollpants.CloudOnce
         public static event Action<bool> OnCloudLoadComplete;
         public static event Action<bool> OnCloudSaveComplete;
 
-        // The stand-in player who signs in, and whether signing in succeeds (false raises OnSignInFailed).
+        // The stand-in player who signs in, and whether the sign-in service answers at all (false: no
+        // answer comes, as with no network, so the game's own sign-in timeout applies).
         public static string LocalPlayerName { get; set; } = "Player";
         public static string LocalPlayerId { get; set; } = "local-player-1";
         public static bool SignInAvailable { get; set; } = true;
@@ -79,8 +80,7 @@ namespace Trollpants.CloudOnce
             if (IsSignedIn) return true;
             if (!SignInAvailable)
             {
-                Debug.Log("CloudOnce: sign-in failed");
-                OnSignInFailed?.Invoke();
+                Debug.Log("CloudOnce: sign-in service does not answer");
                 return false;
             }
             IsSignedIn = true;

@@ -78,6 +78,11 @@ namespace StandIn
 			PlayerPrefs.Load();
 			Trollpants.CloudOnce.Cloud.Reset();
 			Soomla.SoomlaStore.Reset();
+			DarkTonic.MasterAudio.MasterAudio.Log.Clear();
+			UnityEngine.Analytics.Analytics.Events.Clear();
+			AndroidJavaObject.Calls.Clear();
+			AndroidJavaObject.StartedActivities.Clear();
+			Application.OpenedURLs.Clear();
 		}
 
 		internal static void Register(GameObject go) { Objects.Add(go); }

@@ -24,18 +24,25 @@ namespace Tests
             DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
         }
 
-        /// Starts the game and runs it until the curtains have opened on the round screen.
-        public TestKit Start(float seconds = 3f)
+        /// Starts the game and runs it until the curtains have opened on the round screen. With a
+        /// content host ("host:port" of a content server) frames keep up with the real clock, so the
+        /// server can answer during the splash.
+        public TestKit Start(float seconds = 3f, string contentHost = null)
         {
             Engine.NewScene(DataPath);
-            Engine.RealTime = false;
-            Engine.ContentHost = "127.0.0.1:9";
+            Engine.RealTime = contentHost != null;
+            Engine.ContentHost = contentHost ?? "127.0.0.1:9";
             Scene = GameScene.Build();
             Engine.Run(seconds);
             return this;
         }
 
-        public string Do(string command) { return Program.Run(Scene, command); }
+        public TestKit Do(string command)
+        {
+            Program.Run(Scene, command);
+            return this;
+        }
+
         public string Show() { return Program.Show(Scene); }
         public static GameObject Find(string name) { return Engine.Find(name); }
         public static string Text(string name) { return Find(name).GetComponent<Text>().text; }

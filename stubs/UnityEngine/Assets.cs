@@ -67,12 +67,14 @@ namespace UnityEngine
 		public Color[] GetPixels() { return (Color[])pixels.Clone(); }
 		public void Apply(bool updateMipmaps = true) { }
 
-		/// Reads from RenderTexture.active or the screen; nothing is rendered here, so the source is blank (black).
+		/// Reads from RenderTexture.active or the screen; nothing is rendered here, so the source is the
+		/// splash logo (white) while Application.isShowingSplashScreen and blank (black) after.
 		public void ReadPixels(Rect source, int destX, int destY)
 		{
+			Color c = Application.isShowingSplashScreen ? Color.white : Color.black;
 			for (int y = 0; y < (int)source.height; y++)
 				for (int x = 0; x < (int)source.width; x++)
-					SetPixel(destX + x, destY + y, Color.black);
+					SetPixel(destX + x, destY + y, c);
 		}
 
 		byte[] Rgba()

@@ -61,7 +61,8 @@ namespace UnityEngine
 		public static string persistentDataPath { get; internal set; } = Path.GetFullPath("gamedata");
 		public static string dataPath { get; internal set; } = Path.GetFullPath("gamedata");
 		public static int targetFrameRate { get; set; } = -1;
-		public static bool isShowingSplashScreen { get { return Time.time < 0.5f; } }
+		/// The splash logo is on screen for the first 2 s of game time.
+		public static bool isShowingSplashScreen { get { return Time.time < 2f; } }
 		public static readonly List<string> OpenedURLs = new List<string>();
 
 		public static void Quit()
