@@ -23,11 +23,19 @@ namespace Host
             Camera cam = Add<Camera>(Obj("MainCamera", root.transform));
             Add<QuestionManager>(Obj("QuestionManager", root.transform));
             Add<RoundManager>(Obj("RoundManager", root.transform));
+            // The game's managers that QuestionManager and RoundManager reach for: here so that no
+            // bare ones are made, and disabled, since their Start sets up the game's screens.
+            GameObject game = Obj("GameManagers", root.transform);
+            Add<GameManager>(game).enabled = false;
+            Add<ClueManager>(game).enabled = false;
             Add<EncodeManager>(Obj("EncodeManager", root.transform));
+
+            // One frame per model over every question's first model, into the CardImages sheet.
             ProcessPalettes palettes = Add<ProcessPalettes>(Obj("ProcessPalettes", root.transform));
             palettes.ps = Particles("ThumbnailParticles", palettes.transform);
             palettes.psPalette = Particles("PaletteParticles", palettes.transform);
             palettes.doBigFile = true;
+            palettes.singleOutput = false;
             Add<CopyFiles>(Obj("CopyFiles", root.transform));
             Add<SimpleScreenGrab>(Obj("SimpleScreenGrab", root.transform));
 
@@ -35,17 +43,15 @@ namespace Host
             grab.viewCamera = cam;
             grab.character = Obj("Character", root.transform);
             GameObject canvas = Canvas("GrabCanvas", grab.transform, cam, false);
+            grab.canvas = canvas.GetComponent<Canvas>();
             grab.guessyText = Label("GrabGuessyText", canvas.transform, "", 0, 800);
             grab.titleText = Label("GrabTitle", canvas.transform, "", 0, 700);
             grab.answerPatternText = Label("GrabAnswerPattern", canvas.transform, "", 0, -700);
+            grab.answerPanel = SharePanel("GrabAnswerPanel", canvas.transform, -1);
             for (int i = 0; i < 3; i++)
             {
-                CluePanel cp = Add<CluePanel>(UI("GrabCluePanel" + i, canvas.transform, 0, 400 - i * 200, 1000, 180));
-                cp.clueIndex = i;
-                cp.smallText = Label("GrabClueText" + i, cp.transform, "");
-                cp.flagImage = Img("GrabClueFlag" + i, cp.transform);
-                grab.cluePanelList.Add(cp);
-                grab.clueCameraPosition.Add(Point("GrabCamPos" + i, root.transform, new Vector3(0, 8 + i, -25)));
+                grab.cluePanelList.Add(SharePanel("GrabCluePanel" + i, canvas.transform, i));
+                grab.clueCameraPosition.Add(Point("GrabCamPos" + i, root.transform, new Vector3(0, 8 + i, -25 + i * 2)));
             }
             root.SetActive(true);
             return s;

@@ -296,7 +296,7 @@ public class ScreenGrabManager : MonoBehaviour
 
     }
 
-    public void Share(string shareText, string imagePath, string url, string subject = "")
+    public static void Share(string shareText, string imagePath, string url, string subject = "")
     {
         AndroidJavaClass intentClass = new AndroidJavaClass("android.content.Intent");
         AndroidJavaObject intentObject = new AndroidJavaObject("android.content.Intent");

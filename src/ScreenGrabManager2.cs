@@ -278,5 +278,6 @@ public class ScreenGrabManager2 : MonoBehaviour
 
     public void Share(string shareText, string imagePath, string url, string subject = "")
     {
+        ScreenGrabManager.Share(shareText, imagePath, url, subject);
     }
 }
