@@ -129,7 +129,7 @@ public class AnalyticsManager : Singleton< AnalyticsManager >
 
 	public void AM_SessionData_TokenPurchase(int level)
 	{
-		session_TokensPurchased[0]++;
+		session_TokensPurchased[level]++;
 	}
 
 	public void AM_SessionData_AdWatched()

@@ -13,11 +13,18 @@ public class IntroScreenProgress : Singleton<IntroScreenProgress> {
     string previousProgressText = string.Empty;
     string progressSuffix = string.Empty;
     public float suffixUpdate = 0.2f; //Time between suffix updates
+    float suffixTimer = 0f;
 
     void Start() {
     }
 
     private void UpdateProgressSuffix() {
+        suffixTimer += Time.deltaTime;
+        if (suffixTimer >= suffixUpdate) {
+            suffixTimer = 0f;
+            // One more dot each update, back to none after three.
+            progressSuffix = progressSuffix.Length >= 3 ? string.Empty : progressSuffix + ".";
+        }
     }
 
     private void Update() {

@@ -257,6 +257,7 @@ public class SaveManager : Singleton<SaveManager> {
 			Debug.Log (">>>>>>>>>>>>>>>>>CloudInitializeCompleteHandler");
 			Debug.Log(">>>>>>>>>>>>>>>>>Cloud....SIGNED IN " +Cloud.IsSignedIn.ToString());
 		}
+		CheckForOldDataConversion();
 	}
 
 	private	void	NewCloudValuesHandler(string[] changedIDs) {
