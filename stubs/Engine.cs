@@ -181,7 +181,6 @@ namespace StandIn
 			Frame++;
 			Time.deltaTime = dt * Time.timeScale;
 			Time.time += Time.deltaTime;
-			Time.frameCount = Frame;
 			keysDown.Clear();
 			keysDown.UnionWith(pendingKeys);
 			pendingKeys.Clear();
@@ -347,8 +346,6 @@ namespace StandIn
 		}
 
 		internal static void Invoke(MonoBehaviour owner, string method, float delay) { invokes.Add((owner, method, Time.time + delay)); }
-		internal static void CancelInvoke(MonoBehaviour owner, string method) { invokes.RemoveAll(i => i.owner == (object)owner && (method == null || i.method == method)); }
-		internal static bool IsInvoking(MonoBehaviour owner, string method) { return invokes.Any(i => i.owner == (object)owner && i.method == method); }
 
 		// ---- destroy and instantiate ----
 		internal static void DestroyLater(Object obj, float delay) { destroyQueue.Add((obj, Time.time + delay)); }

@@ -215,8 +215,6 @@ namespace UnityEngine
 				.Select(k => AssetFiles.Make(k, () => entries[k], typeof(T))).OfType<T>().ToArray();
 			return found.Length == 0 ? null : found;
 		}
-
-		public void Unload(bool unloadAllLoadedObjects) { entries.Clear(); }
 	}
 
 	public static class Caching

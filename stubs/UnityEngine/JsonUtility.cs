@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Reflection;
 using System.Runtime.CompilerServices;
-using System.Text;
 using System.Text.Json;
 
 namespace UnityEngine
@@ -23,23 +22,6 @@ namespace UnityEngine
             object obj = CreateInstance(type);
             Populate(Parse(json), obj);
             return obj;
-        }
-
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            if (string.IsNullOrEmpty(json)) return;
-            if (objectToOverwrite == null) throw new ArgumentNullException(nameof(objectToOverwrite));
-            if (objectToOverwrite.GetType().IsValueType) throw new ArgumentException("Cannot overwrite a value type; box it first.");
-            Populate(Parse(json), objectToOverwrite);
-        }
-
-        public static string ToJson(object obj) => ToJson(obj, false);
-        public static string ToJson(object obj, bool prettyPrint)
-        {
-            if (obj == null) return "";
-            var sb = new StringBuilder();
-            WriteObject(sb, obj, prettyPrint, 0);
-            return sb.ToString();
         }
 
         static JsonElement Parse(string json)
@@ -175,78 +157,6 @@ namespace UnityEngine
             if (v.ValueKind == JsonValueKind.Object) Populate(v, nested);
             result = nested;
             return true;
-        }
-
-        static void WriteObject(StringBuilder sb, object obj, bool pretty, int depth)
-        {
-            List<FieldInfo> fields = SerializedFields(obj.GetType());
-            sb.Append('{');
-            for (int i = 0; i < fields.Count; i++)
-            {
-                if (i > 0) sb.Append(',');
-                NewLine(sb, pretty, depth + 1);
-                WriteString(sb, fields[i].Name);
-                sb.Append(pretty ? ": " : ":");
-                WriteValue(sb, fields[i].GetValue(obj), fields[i].FieldType, pretty, depth + 1);
-            }
-            if (fields.Count > 0) NewLine(sb, pretty, depth);
-            sb.Append('}');
-        }
-
-        static void WriteValue(StringBuilder sb, object value, Type t, bool pretty, int depth)
-        {
-            if (t == typeof(string)) WriteString(sb, (string)value ?? "");
-            else if (t == typeof(bool)) sb.Append((bool)value ? "true" : "false");
-            else if (t == typeof(float)) sb.Append(Number(((float)value).ToString("R", CultureInfo.InvariantCulture)));
-            else if (t == typeof(double)) sb.Append(Number(((double)value).ToString("R", CultureInfo.InvariantCulture)));
-            else if (t == typeof(char)) sb.Append((int)(char)value);
-            else if (t.IsEnum) sb.Append(Convert.ToInt64(value, CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture));
-            else if (t.IsPrimitive) sb.Append(Convert.ToString(value, CultureInfo.InvariantCulture));
-            else if (ElementType(t) is Type elem)
-            {
-                sb.Append('[');
-                int n = 0;
-                if (value != null)
-                    foreach (object item in (IEnumerable)value)
-                    {
-                        if (n++ > 0) sb.Append(',');
-                        NewLine(sb, pretty, depth + 1);
-                        WriteValue(sb, item, elem, pretty, depth + 1);
-                    }
-                if (n > 0) NewLine(sb, pretty, depth);
-                sb.Append(']');
-            }
-            else WriteObject(sb, value ?? CreateInstance(t), pretty, depth);
-        }
-
-        // Unity writes whole floats with a trailing ".0".
-        static string Number(string s) => s.IndexOfAny(new[] { '.', 'E', 'e', 'N', 'I', 'n', 'i' }) < 0 ? s + ".0" : s;
-
-        static void NewLine(StringBuilder sb, bool pretty, int depth)
-        {
-            if (pretty) sb.Append('\n').Append(' ', depth * 4);
-        }
-
-        static void WriteString(StringBuilder sb, string s)
-        {
-            sb.Append('"');
-            foreach (char c in s)
-            {
-                switch (c)
-                {
-                    case '"': sb.Append("\\\""); break;
-                    case '\\': sb.Append("\\\\"); break;
-                    case '\n': sb.Append("\\n"); break;
-                    case '\r': sb.Append("\\r"); break;
-                    case '\t': sb.Append("\\t"); break;
-                    case '\b': sb.Append("\\b"); break;
-                    case '\f': sb.Append("\\f"); break;
-                    default:
-                        if (c < 0x20) sb.Append("\\u").Append(((int)c).ToString("x4")); else sb.Append(c);
-                        break;
-                }
-            }
-            sb.Append('"');
         }
     }
 }

@@ -34,8 +34,6 @@ namespace UnityEngine
 
 		public static void DontDestroyOnLoad(Object target) { }
 
-		public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Clone(original, null, null); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Engine.Clone(original, position, rotation); }
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Engine.Clone(original, position, rotation); }
 
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
@@ -63,8 +61,6 @@ namespace UnityEngine
 		internal bool activeSelfValue = true;
 		Transform trans;
 
-		public GameObject() : this("New Game Object") { }
-
 		public GameObject(string name, params Type[] componentTypes)
 		{
 			this.name = name;
@@ -79,7 +75,6 @@ namespace UnityEngine
 		}
 
 		public Transform transform { get { return trans; } }
-		public GameObject gameObject { get { return this; } }
 		public bool activeSelf { get { return activeSelfValue; } }
 		public bool activeInHierarchy { get { return !destroyed && activeSelfValue && (trans.parent == null || trans.parent.gameObject.activeInHierarchy); } }
 
@@ -124,11 +119,6 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return trans.GetComponentsInChildren<T>(includeInactive); }
 
 		public void SendMessage(string methodName, object value = null) { Engine.SendMessage(this, methodName, value); }
-
-		public static GameObject Find(string name)
-		{
-			return Engine.Objects.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
-		}
 	}
 
 	public class Component : Object
@@ -139,7 +129,6 @@ namespace UnityEngine
 		public GameObject gameObject { get { return go; } internal set { go = value; } }
 		public Transform transform { get { return go == null ? null : go.transform; } }
 		public override string name { get { return go == null ? base.name : go.name; } set { if (go != null) go.name = value; else base.name = value; } }
-		public string tag { get; set; }
 
 		public T GetComponent<T>()
 		{
@@ -229,16 +218,11 @@ namespace UnityEngine
 	public class MonoBehaviour : Behaviour
 	{
 		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
-		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-		public void StopAllCoroutines() { Engine.StopCoroutines(this); }
 		public void Invoke(string methodName, float time) { Engine.Invoke(this, methodName, time); }
-		public void CancelInvoke() { Engine.CancelInvoke(this, null); }
-		public void CancelInvoke(string methodName) { Engine.CancelInvoke(this, methodName); }
-		public bool IsInvoking(string methodName) { return Engine.IsInvoking(this, methodName); }
 		public static void print(object message) { Debug.Log(message); }
 	}
 
-	public class Transform : Component, IEnumerable
+	public class Transform : Component
 	{
 		internal Transform parentValue;
 		internal readonly List<Transform> children = new List<Transform>();
@@ -263,7 +247,6 @@ namespace UnityEngine
 		public Transform parent { get { return parentValue; } set { SetParent(value); } }
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int index) { return children[index]; }
-		public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
 
 		public void SetParent(Transform newParent, bool worldPositionStays = false)
 		{
@@ -280,23 +263,6 @@ namespace UnityEngine
 				Engine.Deactivate(gameObject);
 		}
 
-		public Transform Find(string childName)
-		{
-			foreach (Transform c in children)
-				if (c.name == childName)
-					return c;
-			return null;
-		}
-
-		public Vector3 lossyScale
-		{
-			get
-			{
-				Vector3 s = parentValue == null ? Vector3.one : parentValue.lossyScale;
-				return new Vector3(s.x * localScale.x, s.y * localScale.y, s.z * localScale.z);
-			}
-		}
-
 		public Quaternion rotation
 		{
 			get { return parentValue == null ? localRotation : parentValue.rotation * localRotation; }
@@ -309,9 +275,7 @@ namespace UnityEngine
 			set { localPosition = parentValue == null ? value : parentValue.InverseTransformPoint(value); }
 		}
 
-		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
-		public Vector3 forward { get { return rotation * Vector3.forward; } }
+		public Vector3 eulerAngles { get { return rotation.eulerAngles; } }
 
 		public Vector3 TransformPoint(Vector3 p)
 		{
@@ -330,7 +294,6 @@ namespace UnityEngine
 		static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
 
 		public void Rotate(Vector3 eulers) { localRotation = localRotation * Quaternion.Euler(eulers); }
-		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
 
 		public void LookAt(Vector3 worldPosition)
 		{
@@ -338,8 +301,6 @@ namespace UnityEngine
 			if (dir.sqrMagnitude > 0f)
 				rotation = Quaternion.LookRotation(dir, Vector3.up);
 		}
-
-		public void LookAt(Transform target) { LookAt(target.position); }
 
 		public void SetAsLastSibling()
 		{
@@ -349,8 +310,6 @@ namespace UnityEngine
 				parentValue.children.Add(this);
 			}
 		}
-
-		public int GetSiblingIndex() { return parentValue == null ? 0 : parentValue.children.IndexOf(this); }
 	}
 
 	public sealed class RectTransform : Transform

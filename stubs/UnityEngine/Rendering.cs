@@ -16,8 +16,7 @@ namespace UnityEngine
 		public float orthographicSize = 5f;
 		public RenderTexture targetTexture;
 		public float aspect { get { return (float)Screen.width / Screen.height; } }
-		public int RenderCount { get; private set; }
-		public void Render() { RenderCount++; }
+		public void Render() { }
 	}
 
 	public class RenderTexture : Texture
@@ -79,7 +78,6 @@ namespace UnityEngine
 		public int maxParticles = 1000;
 		public float startSize = 1f;
 		public bool isPlaying { get; private set; }
-		public bool isPaused { get; private set; }
 		public int particleCount { get { return particles.Length; } }
 
 		public void Emit(int count)
@@ -108,22 +106,17 @@ namespace UnityEngine
 		public void Play(bool withChildren = true)
 		{
 			isPlaying = true;
-			isPaused = false;
 		}
 
 		public void Pause(bool withChildren = true)
 		{
 			isPlaying = false;
-			isPaused = true;
 		}
 
 		public void Stop(bool withChildren = true)
 		{
 			isPlaying = false;
-			isPaused = false;
 		}
-
-		public void Clear() { particles = new Particle[0]; }
 	}
 
 	/// One animation clip as the scene gives it: its length and its events (time, method, argument).
@@ -157,7 +150,6 @@ namespace UnityEngine
 		public static int StringToHash(string name) { return name.GetHashCode(); }
 
 		public void SetClip(string trigger, AnimationClip clip) { triggers[StringToHash(trigger)] = clip; }
-		public string PlayingClip { get { return playing == null ? null : playing.name; } }
 
 		public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
 		public void SetTrigger(int id)

@@ -60,8 +60,6 @@ namespace UnityEngine.Events
 	{
 		readonly List<UnityAction> listeners = new List<UnityAction>();
 		public void AddListener(UnityAction call) { listeners.Add(call); }
-		public void RemoveListener(UnityAction call) { listeners.Remove(call); }
-		public void RemoveAllListeners() { listeners.Clear(); }
 		public void Invoke()
 		{
 			foreach (UnityAction a in listeners.ToList())
@@ -73,7 +71,6 @@ namespace UnityEngine.Events
 	{
 		readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
 		public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
-		public void RemoveListener(UnityAction<T0> call) { listeners.Remove(call); }
 		public void Invoke(T0 arg0)
 		{
 			foreach (UnityAction<T0> a in listeners.ToList())
@@ -84,9 +81,7 @@ namespace UnityEngine.Events
 
 namespace UnityEngine.EventSystems
 {
-	public class BaseEventData { }
-
-	public class PointerEventData : BaseEventData
+	public class PointerEventData
 	{
 		public Vector2 position;
 		public PointerEventData(object eventSystem) { }
@@ -110,7 +105,6 @@ namespace UnityEngine.UI
 	public class Text : Graphic
 	{
 		public string text = "";
-		public int fontSize = 14;
 	}
 
 	public class Image : Graphic
@@ -121,14 +115,13 @@ namespace UnityEngine.UI
 
 	public struct ColorBlock
 	{
-		public Color normalColor, highlightedColor, pressedColor, disabledColor;
-		public float colorMultiplier;
+		public Color normalColor;
 	}
 
 	public class Selectable : Behaviour
 	{
 		public bool interactable = true;
-		public ColorBlock colors = new ColorBlock { normalColor = Color.white, highlightedColor = Color.white, pressedColor = Color.white, disabledColor = Color.grey, colorMultiplier = 1f };
+		public ColorBlock colors = new ColorBlock { normalColor = Color.white };
 		public bool IsInteractable() { return interactable && isActiveAndEnabled; }
 	}
 
