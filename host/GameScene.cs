@@ -365,17 +365,14 @@ namespace Host
             ScreenGrabManager grab = Add<ScreenGrabManager>(Obj("ScreenGrabManager", game, false));
             gm.screengrabManager = grab;
             grab.viewCamera = Add<Camera>(Obj("ShareCamera", game));
-            GameObject share = Canvas("ShareCanvas", grab.transform, grab.viewCamera, false);
-            grab.canvas = share.GetComponent<Canvas>();
-            grab.guessyText = Label("ShareGuessyText", share.transform, "", 0, 800);
-            grab.titleText = Label("ShareTitle", share.transform, "", 0, 700);
-            grab.answerPatternText = Label("ShareAnswerPattern", share.transform, "", 0, -700);
-            grab.answerPanel = SharePanel("ShareAnswerPanel", share.transform, -1);
-            for (int i = 0; i < 3; i++)
-            {
-                grab.cluePanelList.Add(SharePanel("ShareCluePanel" + i, share.transform, i));
-                grab.clueCameraPosition.Add(Point("ShareCamPos" + i, game, new Vector3(0, 8 + i, -25 + i * 2)));
-            }
+            ShareParts share = ShareScreen("Share", grab.transform, grab.viewCamera, game);
+            grab.canvas = share.canvas;
+            grab.guessyText = share.guessy;
+            grab.titleText = share.title;
+            grab.answerPatternText = share.pattern;
+            grab.answerPanel = share.answer;
+            grab.cluePanelList = share.panels;
+            grab.clueCameraPosition = share.positions;
 
             // Cutscenes.
             GameObject cutRoot = Obj("Cutscenes", game);

@@ -153,14 +153,41 @@ namespace Host
             return a;
         }
 
-/// A clue panel of a share screen: text and flag, no buy button.
-        public static CluePanel SharePanel(string name, Transform parent, int index)
+        /// A share screen's parts, as ScreenGrabManager and ScreenGrabManager2 both take them.
+        public class ShareParts
         {
-            CluePanel cp = Add<CluePanel>(UI(name, parent, 0, 400 - index * 200, 1000, 180));
-            cp.clueIndex = index;
-            cp.smallText = Label(name + "Text", cp.transform, "");
-            cp.flagImage = Img(name + "Flag", cp.transform, null, -400);
-            return cp;
+            public Canvas canvas;
+            public Text guessy, title, pattern;
+            public CluePanel answer;
+            public List<CluePanel> panels = new List<CluePanel>();
+            public List<Transform> positions = new List<Transform>();
+        }
+
+        /// The screen a grab captures: texts, an answer panel and three clue panels (text and flag,
+        /// no buy button), with a camera position for each count of revealed clues.
+        public static ShareParts ShareScreen(string prefix, Transform parent, Camera cam, Transform posParent)
+        {
+            GameObject go = Canvas(prefix + "Canvas", parent, cam, false);
+            ShareParts s = new ShareParts { canvas = go.GetComponent<Canvas>() };
+            s.guessy = Label(prefix + "GuessyText", go.transform, "", 0, 800);
+            s.title = Label(prefix + "Title", go.transform, "", 0, 700);
+            s.pattern = Label(prefix + "AnswerPattern", go.transform, "", 0, -700);
+            for (int i = -1; i < 3; i++)
+            {
+                string name = prefix + (i < 0 ? "AnswerPanel" : "CluePanel" + i);
+                CluePanel cp = Add<CluePanel>(UI(name, go.transform, 0, 400 - i * 200, 1000, 180));
+                cp.clueIndex = i;
+                cp.smallText = Label(name + "Text", cp.transform, "");
+                cp.flagImage = Img(name + "Flag", cp.transform, null, -400);
+                if (i < 0)
+                    s.answer = cp;
+                else
+                {
+                    s.panels.Add(cp);
+                    s.positions.Add(Point(prefix + "CamPos" + i, posParent, new Vector3(0, 8 + i, -25 + i * 2)));
+                }
+            }
+            return s;
         }
 
         public static List<T> List<T>(params T[] items)

@@ -42,17 +42,14 @@ namespace Host
             ScreenGrabManager2 grab = Add<ScreenGrabManager2>(Obj("ScreenGrabManager2", root.transform));
             grab.viewCamera = cam;
             grab.character = Obj("Character", root.transform);
-            GameObject canvas = Canvas("GrabCanvas", grab.transform, cam, false);
-            grab.canvas = canvas.GetComponent<Canvas>();
-            grab.guessyText = Label("GrabGuessyText", canvas.transform, "", 0, 800);
-            grab.titleText = Label("GrabTitle", canvas.transform, "", 0, 700);
-            grab.answerPatternText = Label("GrabAnswerPattern", canvas.transform, "", 0, -700);
-            grab.answerPanel = SharePanel("GrabAnswerPanel", canvas.transform, -1);
-            for (int i = 0; i < 3; i++)
-            {
-                grab.cluePanelList.Add(SharePanel("GrabCluePanel" + i, canvas.transform, i));
-                grab.clueCameraPosition.Add(Point("GrabCamPos" + i, root.transform, new Vector3(0, 8 + i, -25 + i * 2)));
-            }
+            ShareParts share = ShareScreen("Grab", grab.transform, cam, root.transform);
+            grab.canvas = share.canvas;
+            grab.guessyText = share.guessy;
+            grab.titleText = share.title;
+            grab.answerPatternText = share.pattern;
+            grab.answerPanel = share.answer;
+            grab.cluePanelList = share.panels;
+            grab.clueCameraPosition = share.positions;
             root.SetActive(true);
             return s;
         }

@@ -167,30 +167,27 @@ public class ParticleVOX : MonoBehaviour
     public void ExplodeMe()
     {
         exploding = true;
-        foreach (ParticleSystem ps in new ParticleSystem[] { mainSystem, clueSystem })
+        EditParticles(p =>
         {
-            if (ps == null)
-            {
-                continue;
-            }
-            ParticleSystem.Particle[] particles = new ParticleSystem.Particle[ps.particleCount];
-            int count = ps.GetParticles(particles);
-            for (int i = 0; i < count; i++)
-            {
-                Vector3 dir = particles[i].position.sqrMagnitude > 0 ? particles[i].position.normalized : Random.onUnitSphere;
-                particles[i].velocity = dir * explodeSpeed;
-            }
-            ps.SetParticles(particles, count);
-            ps.Play();
-        }
+            p.velocity = (p.position.sqrMagnitude > 0 ? p.position.normalized : Random.onUnitSphere) * explodeSpeed;
+            return p;
+        });
     }
 
     void Update()
     {
-        if (!exploding)
+        if (exploding)
         {
-            return;
+            EditParticles(p =>
+            {
+                p.position += p.velocity * Time.deltaTime;
+                return p;
+            });
         }
+    }
+
+    void EditParticles(System.Func<ParticleSystem.Particle, ParticleSystem.Particle> edit)
+    {
         foreach (ParticleSystem ps in new ParticleSystem[] { mainSystem, clueSystem })
         {
             if (ps == null)
@@ -201,9 +198,10 @@ public class ParticleVOX : MonoBehaviour
             int count = ps.GetParticles(particles);
             for (int i = 0; i < count; i++)
             {
-                particles[i].position += particles[i].velocity * Time.deltaTime;
+                particles[i] = edit(particles[i]);
             }
             ps.SetParticles(particles, count);
+            ps.Play();
         }
     }
 }
