@@ -34,6 +34,9 @@ namespace Tests
             Assert.True(Active("Game"));
             Assert.Contains("MasterAudio: PlaySound Curtains vol 1", MasterAudio.Log);
             Assert.StartsWith("Version: 3.0_standin_x", Text("VersionText"));
+            // A handled sign-in is not taken back by the sign-in timeout.
+            Engine.Run(20f);
+            Assert.False(Singleton<SaveManager>.Instance.cloudLoginFailed);
         }
 
         [Fact]
