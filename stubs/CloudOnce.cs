@@ -11,11 +11,10 @@ namespace Trollpants.CloudOnce
 {
     public class CloudRequestResult<T>
     {
-        public CloudRequestResult(T result, string error = null) { Result = result; Error = error; }
-        public T Result { get; }
-        public string Error { get; }
-        public bool HasError => !string.IsNullOrEmpty(Error);
-        public override string ToString() => HasError ? "CloudRequestResult(" + Result + ", error: " + Error + ")" : "CloudRequestResult(" + Result + ")";
+        readonly T result;
+        readonly string error;
+        public CloudRequestResult(T result, string error = null) { this.result = result; this.error = error; }
+        public override string ToString() => !string.IsNullOrEmpty(error) ? "CloudRequestResult(" + result + ", error: " + error + ")" : "CloudRequestResult(" + result + ")";
     }
 
     public static class CloudVariables
@@ -41,17 +40,18 @@ namespace Trollpants.CloudOnce
 
         // The stand-in player who signs in, and whether the sign-in service answers at all (false: no
         // answer comes, as with no network, so the game's own sign-in timeout applies).
-        public static string LocalPlayerName { get; set; } = "Player";
-        public static string LocalPlayerId { get; set; } = "local-player-1";
+        const string LocalPlayerName = "Player";
+        const string LocalPlayerId = "local-player-1";
         public static bool SignInAvailable { get; set; } = true;
 
+        // Set by the game; saves carry no time stamp here, so it changes nothing.
         public static bool forceSaveValuesTimeStampToOld;
         public static bool IsSignedIn { get; private set; }
         public static string PlayerDisplayName => IsSignedIn ? LocalPlayerName : string.Empty;
         public static string PlayerID => IsSignedIn ? LocalPlayerId : string.Empty;
         static bool cloudSaveEnabled = true;
 
-        public static void Initialize(bool cloudSaveEnabled = true, bool autoSignIn = true, bool autoCloudLoad = true)
+        public static void Initialize(bool cloudSaveEnabled, bool autoSignIn, bool autoCloudLoad)
         {
             Cloud.cloudSaveEnabled = cloudSaveEnabled;
             Debug.Log("CloudOnce: Initialize cloudSave=" + cloudSaveEnabled + " autoSignIn=" + autoSignIn + " autoCloudLoad=" + autoCloudLoad);
@@ -60,7 +60,7 @@ namespace Trollpants.CloudOnce
             if (autoCloudLoad) Storage.Load();
         }
 
-        public static void SignIn(bool autoCloudLoad = true, Action<bool> callback = null)
+        public static void SignIn(bool autoCloudLoad, Action<bool> callback)
         {
             bool ok = TrySignIn();
             if (ok && autoCloudLoad) Storage.Load();
@@ -89,11 +89,11 @@ namespace Trollpants.CloudOnce
             return true;
         }
 
-        // Restores all static state: signed out, default player and variables, no handlers, no achievements.
+        // Restores all static state: signed out, default variables, no handlers, no achievements.
         public static void Reset()
         {
             IsSignedIn = false;
-            LocalPlayerName = "Player"; LocalPlayerId = "local-player-1"; SignInAvailable = true;
+            SignInAvailable = true;
             forceSaveValuesTimeStampToOld = false; cloudSaveEnabled = true;
             OnSignedInChanged = null; OnSignInFailed = null; OnInitializeComplete = null;
             OnCloudLoadComplete = null; OnCloudSaveComplete = null;
@@ -109,28 +109,17 @@ namespace Trollpants.CloudOnce
                 public string QuestionStatusCloud { get; set; }
                 public int RandomSeedCloud { get; set; }
                 public string UserIDCloud { get; set; }
-                public DateTime SavedAtUtc { get; set; }
             }
 
             public static string LocalPath => Path.Combine(Application.persistentDataPath, "cloudonce_local.json");
-            public static string CloudPath
-            {
-                get
-                {
-                    string id = LocalPlayerId ?? string.Empty;
-                    foreach (char c in Path.GetInvalidFileNameChars()) id = id.Replace(c, '_');
-                    return Path.Combine(Application.persistentDataPath, "cloudonce_cloud_" + id + ".json");
-                }
-            }
+            static string CloudPath => Path.Combine(Application.persistentDataPath, "cloudonce_cloud_" + LocalPlayerId + ".json");
 
             public static void Save()
             {
                 var data = new Saved
                 {
                     TokenCountCloud = CloudVariables.TokenCountCloud, QuestionStatusCloud = CloudVariables.QuestionStatusCloud,
-                    RandomSeedCloud = CloudVariables.RandomSeedCloud, UserIDCloud = CloudVariables.UserIDCloud,
-                    // A save forced "old" carries the earliest time stamp so newer copies win over it.
-                    SavedAtUtc = forceSaveValuesTimeStampToOld ? DateTime.MinValue : DateTime.UtcNow
+                    RandomSeedCloud = CloudVariables.RandomSeedCloud, UserIDCloud = CloudVariables.UserIDCloud
                 };
                 string json = JsonSerializer.Serialize(data);
                 Directory.CreateDirectory(Application.persistentDataPath);
@@ -184,7 +173,7 @@ namespace Trollpants.CloudOnce
         {
             public static readonly List<string> Unlocked = new List<string>();
 
-            public static void UnlockAchievement(string id, Action<CloudRequestResult<bool>> onComplete = null)
+            public static void UnlockAchievement(string id, Action<CloudRequestResult<bool>> onComplete)
             {
                 if (!IsSignedIn)
                 {

@@ -11,13 +11,10 @@ namespace FuzzyString
         UseJaccardDistance, UseOverlapCoefficient, UseLongestCommonSubsequence, UseHammingDistance, CaseSensitive
     }
 
-    public enum FuzzyStringComparisonTolerance { Strong, Normal, Weak, Manual }
+    public enum FuzzyStringComparisonTolerance { Strong }
 
     public static class ComparisonMetrics
     {
-        // Threshold used by FuzzyStringComparisonTolerance.Manual.
-        public static double ManualThreshold = 0.5;
-
         public static bool ApproximatelyEquals(string source, string target, FuzzyStringComparisonTolerance tolerance,
             params FuzzyStringComparisonOptions[] options)
         {
@@ -38,18 +35,7 @@ namespace FuzzyString
             if (distances.Count == 0) return source == target;
             double sum = 0;
             foreach (double d in distances) sum += d;
-            return sum / distances.Count < Threshold(tolerance);
-        }
-
-        static double Threshold(FuzzyStringComparisonTolerance t)
-        {
-            switch (t)
-            {
-                case FuzzyStringComparisonTolerance.Strong: return 0.25;
-                case FuzzyStringComparisonTolerance.Normal: return 0.5;
-                case FuzzyStringComparisonTolerance.Weak: return 0.75;
-                default: return ManualThreshold;
-            }
+            return sum / distances.Count < 0.25; // the threshold of Strong, the only tolerance
         }
 
         // Character bigrams; a string shorter than two characters contributes its single character.

@@ -5,7 +5,7 @@ using System.Globalization;
 
 namespace DarkTonic.MasterAudio
 {
-    public class MasterAudio
+    public static class MasterAudio
     {
         public static readonly List<string> Log = new List<string>();
 

@@ -17,13 +17,10 @@ namespace UnityEngine.Advertisements
 
     public static class Advertisement
     {
-        public static int ShowCount;
-
-        public static bool IsReady(string placementId = null) => true;
+        public static bool IsReady(string placementId) => true;
 
         public static void Show(string placementId, ShowOptions options)
         {
-            ShowCount++;
             Debug.Log("Advertisement: Show " + (placementId ?? "(default placement)") + " -> " + ShowResult.Finished);
             options?.resultCallback?.Invoke(ShowResult.Finished);
         }
@@ -32,20 +29,17 @@ namespace UnityEngine.Advertisements
 
 namespace UnityEngine.Analytics
 {
-    public enum AnalyticsResult { Ok, InvalidData }
-
     public static class Analytics
     {
         public static readonly List<(string Name, Dictionary<string, object> Data)> Events =
             new List<(string Name, Dictionary<string, object> Data)>();
 
-        public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
+        public static void CustomEvent(string customEventName, IDictionary<string, object> eventData)
         {
-            if (string.IsNullOrEmpty(customEventName)) return AnalyticsResult.InvalidData;
+            if (string.IsNullOrEmpty(customEventName)) return;
             var copy = eventData == null ? new Dictionary<string, object>() : new Dictionary<string, object>(eventData);
             Events.Add((customEventName, copy));
             Debug.Log("Analytics: CustomEvent " + customEventName + " " + string.Join(" ", copy.Select(kv => kv.Key + "=" + kv.Value)));
-            return AnalyticsResult.Ok;
         }
     }
 }
@@ -55,14 +49,12 @@ namespace UnityEngine.SocialPlatforms
     public interface ILocalUser
     {
         bool authenticated { get; }
-        string userName { get; }
-        string id { get; }
     }
 }
 
 namespace UnityEngine.SocialPlatforms.GameCenter
 {
-    public class GameCenterPlatform
+    public static class GameCenterPlatform
     {
         public static void ShowDefaultAchievementCompletionBanner(bool value) =>
             Debug.Log("GameCenterPlatform: ShowDefaultAchievementCompletionBanner " + value);
@@ -78,15 +70,13 @@ namespace UnityEngine
         sealed class StandInUser : ILocalUser
         {
             public bool authenticated => Cloud.IsSignedIn;
-            public string userName => Cloud.PlayerDisplayName;
-            public string id => Cloud.PlayerID;
         }
 
         static readonly ILocalUser user = new StandInUser();
         public static ILocalUser localUser => user;
 
         public static void ShowAchievementsUI() =>
-            Debug.Log("Social: ShowAchievementsUI for " + user.userName + ", unlocked: " + string.Join(", ", Cloud.Achievements.Unlocked));
+            Debug.Log("Social: ShowAchievementsUI for " + Cloud.PlayerDisplayName + ", unlocked: " + string.Join(", ", Cloud.Achievements.Unlocked));
     }
 
     // A Java object on the phone. Intents keep their action, type and extras; every call is recorded.
@@ -96,10 +86,9 @@ namespace UnityEngine
         public static readonly List<string> StartedActivities = new List<string>();
 
         const string IntentClass = "android.content.Intent";
-        public readonly string ClassName;
-        public readonly string Origin;
-        public string Action, Type;
-        public readonly Dictionary<string, object> Extras = new Dictionary<string, object>();
+        readonly string ClassName;
+        string Action, Type;
+        readonly Dictionary<string, object> Extras = new Dictionary<string, object>();
         string text; // string form, e.g. the uri of an android.net.Uri
 
         public AndroidJavaObject(string className, params object[] args) : this(className, "new " + className + Args(args), true) { }
@@ -107,7 +96,6 @@ namespace UnityEngine
         protected AndroidJavaObject(string className, string origin, bool record)
         {
             ClassName = className;
-            Origin = origin;
             if (record) Calls.Add(origin);
         }
 
