@@ -19,9 +19,19 @@ namespace Tests
         public readonly string DataPath;
         public SceneKit Scene;
 
+        /// Every test's data folder lives under one folder of this run, removed when the run ends.
+        static readonly string Root = MakeRoot();
+
+        static string MakeRoot()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "gametests-" + Environment.ProcessId);
+            AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { Directory.Delete(root, true); } catch (IOException) { } };
+            return root;
+        }
+
         public TestKit(string dataPath = null)
         {
-            DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
+            DataPath = dataPath ?? Path.Combine(Root, Guid.NewGuid().ToString("N"));
         }
 
         /// Starts the game and runs it until the curtains have opened on the round screen. With a
