@@ -19,14 +19,19 @@ namespace Tests
         public readonly string DataPath;
         public SceneKit Scene;
 
-        /// Every test's data folder lives under one folder of this run, removed when the run ends.
+        /// Every test's data folder lives under one folder of this run; the folders of earlier runs,
+        /// whose process is gone, are removed.
         static readonly string Root = MakeRoot();
 
         static string MakeRoot()
         {
-            string root = Path.Combine(Path.GetTempPath(), "gametests-" + Environment.ProcessId);
-            AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { Directory.Delete(root, true); } catch (IOException) { } };
-            return root;
+            foreach (string old in Directory.GetDirectories(Path.GetTempPath(), "gametests-*"))
+            {
+                int pid;
+                if (int.TryParse(Path.GetFileName(old).Substring(10), out pid) && !System.Diagnostics.Process.GetProcesses().Any(p => p.Id == pid))
+                    Directory.Delete(old, true);
+            }
+            return Path.Combine(Path.GetTempPath(), "gametests-" + Environment.ProcessId);
         }
 
         public TestKit(string dataPath = null)
