@@ -26,7 +26,9 @@ namespace Tests
             Assert.Equal("Sign in OK", Text("ProgressText"));
             Transform cog = Find("Cog0").transform;
             Quaternion before = cog.rotation;
-            Engine.Run(3f);
+            Engine.Run(1.1f);
+            Assert.Equal("Loading.", Text("InitialiseText"));
+            Engine.Run(2f);
             Assert.NotEqual(before, cog.rotation);
             Assert.True(Cloud.IsSignedIn);
             Assert.True(Singleton<WaitForSplashComplete>.Instance.processedSplash);
@@ -306,6 +308,9 @@ namespace Tests
             Assert.Equal("N___ V___", Text("AnswerPattern"));
             game.Do("tap ButtonClue_3");
             Assert.Equal("NOT ENOUGH TOKENS", Text("PromptTitle"));
+            game.Do("press Escape");
+            Assert.False(Active("PromptBox"));
+            game.Do("tap ButtonClue").Do("tap ButtonClue_3");
             game.Do("tap PromptBoxYes");
             Assert.True(Active("GetTokensPanel"));
         }
