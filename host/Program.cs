@@ -126,7 +126,8 @@ namespace Host
         {
             StringBuilder sb = new StringBuilder();
             GameManager gm = UnityEngine.Object.FindObjectOfType<GameManager>();
-            sb.AppendLine("mode: " + (gm == null ? "starting" : gm.gameMode.ToString()));
+            if (gm == null || gm.enabled)
+                sb.AppendLine("mode: " + (gm == null ? "starting" : gm.gameMode.ToString()));
             sb.AppendLine("panels: " + string.Join(", ", scene.Panels.Where(p => p.activeInHierarchy).Select(p => p.name)));
             foreach (GameObject o in Engine.Objects.Where(o => o.activeInHierarchy))
             {
