@@ -33,9 +33,7 @@ namespace Tests
         [Fact]
         public void TheIntroProgressSuffixGrowsByADotAndWraps()
         {
-            TestKit game = new TestKit();
-            Engine.NewScene(game.DataPath);
-            game.Scene = Host.GameScene.Build();
+            TestKit game = new TestKit().Start(0);
             Singleton<IntroScreenProgress>.Instance.SetProgressText("Loading");
             Engine.Step(0.01f);
             Assert.Equal("Loading", Text("IntroProgressText"));

@@ -19,9 +19,7 @@ namespace Tests
         [Fact]
         public void StartUpSignsInOpensCurtainsAndSwitchesTheGameOn()
         {
-            TestKit game = new TestKit();
-            Engine.NewScene(game.DataPath);
-            game.Scene = Host.GameScene.Build();
+            TestKit game = new TestKit().Start(0);
             Engine.Step();
             Assert.Equal("Sign in OK", Text("ProgressText"));
             Transform cog = Find("Cog0").transform;
@@ -107,9 +105,7 @@ namespace Tests
         [Fact]
         public void NewTopicIsHighlightedAndOpensTheTopicPanelAfterTheHint()
         {
-            TestKit game = new TestKit();
-            Engine.NewScene(game.DataPath);
-            game.Scene = Host.GameScene.Build();
+            TestKit game = new TestKit().Start(0);
             Engine.Step();
             // What AssetManager sets from a server intro text holding "<NEW TOPIC>".
             AssetManager assets = Singleton<AssetManager>.Instance;
