@@ -244,11 +244,11 @@ namespace UnityEngine
 			localScale = other.localScale;
 		}
 
-		public Transform parent { get { return parentValue; } set { SetParent(value); } }
+		public Transform parent { get { return parentValue; } }
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int index) { return children[index]; }
 
-		public void SetParent(Transform newParent, bool worldPositionStays = false)
+		public void SetParent(Transform newParent)
 		{
 			bool wasActive = gameObject.activeInHierarchy;
 			if (parentValue != null)
