@@ -173,6 +173,19 @@ namespace StandIn
 
 		static bool Live(Behaviour b) { return !b.destroyed && b.enabled && b.gameObject.activeInHierarchy; }
 
+		/// Calls Start on the live behaviours that have not had it, as at the top of a frame.
+		static List<Behaviour> StartPending()
+		{
+			List<Behaviour> live = LiveBehaviours();
+			foreach (Behaviour b in live)
+				if (!b.started && Live(b))
+				{
+					b.started = true;
+					SendMessage(b, "Start");
+				}
+			return live;
+		}
+
 		/// Runs one frame of dt seconds of game time.
 		public static void Step(float dt = 1f / 60f)
 		{
@@ -188,13 +201,7 @@ namespace StandIn
 			mouseUp = !mouseHeld && mouseWasHeld;
 			mouseWasHeld = mouseHeld;
 
-			List<Behaviour> live = LiveBehaviours();
-			foreach (Behaviour b in live)
-				if (!b.started && Live(b))
-				{
-					b.started = true;
-					SendMessage(b, "Start");
-				}
+			List<Behaviour> live = StartPending();
 			foreach (string phase in new[] { "FixedUpdate", "Update" })
 				foreach (Behaviour b in live)
 					if (Live(b) && b.started)
@@ -239,7 +246,8 @@ namespace StandIn
 		public static GameObject Find(string name) { return Objects.FirstOrDefault(g => g.name == name && !g.destroyed); }
 
 		/// The player taps a UI object, as the EventSystem would: pointer-down to its handlers, then its
-		/// Button or Toggle; nothing happens while the GraphicRaycaster of its canvas is disabled.
+		/// Button or Toggle; nothing happens while the GraphicRaycaster of its canvas is disabled. Like
+		/// the EventSystem's, it comes after the Start of what has just been shown.
 		public static bool Tap(GameObject go) { return Tap(go, new Vector2(0.5f, 0.5f)); }
 
 		/// A tap at a point of the object's rectangle, given as fractions of its width and height.
@@ -247,6 +255,7 @@ namespace StandIn
 		{
 			if (go == null || !go.activeInHierarchy)
 				return false;
+			StartPending();
 			Canvas canvas = go.GetComponentsInParent<Canvas>().LastOrDefault();
 			GraphicRaycaster raycaster = canvas == null ? null : canvas.GetComponent<GraphicRaycaster>();
 			if (raycaster != null && !raycaster.enabled)
