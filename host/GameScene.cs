@@ -61,10 +61,6 @@ namespace Host
             }
             IntroScreenProgress isp = Add<IntroScreenProgress>(startCanvas);
             isp.progressTextUI = Label("IntroProgressText", curtains.transform, "", 0, -800);
-            VersionNumber version = Add<VersionNumber>(startCanvas);
-            version.versionText = Label("VersionText", startCanvas.transform, "", 0, -900);
-            version.versionString = "3.0";
-            version.bundleIdentifier = "standin";
 
             GameRoot = Obj("Game", Root.transform, false);
             WaitForSplashComplete wait = Add<WaitForSplashComplete>(Obj("WaitForSplashComplete", Root.transform));
@@ -119,10 +115,11 @@ namespace Host
             QuestionManager qm = Add<QuestionManager>(Obj("QuestionManager", game));
             TopicManager tm = Add<TopicManager>(Obj("TopicManager", game));
             RoundManager rm = Add<RoundManager>(Obj("RoundManager", game));
+            // Script execution order: the prompt's Escape runs before GameManager's opens one.
+            PromptBoxManager pbm = Add<PromptBoxManager>(Obj("PromptBoxManager", game));
             GameManager gm = Add<GameManager>(Obj("GameManager", game));
             ClueManager clm = Add<ClueManager>(Obj("ClueManager", game));
             KeyManager km = Add<KeyManager>(Obj("KeyManager", game));
-            PromptBoxManager pbm = Add<PromptBoxManager>(Obj("PromptBoxManager", game));
             SettingsManager sm = Add<SettingsManager>(Obj("SettingsManager", game));
             TutorialManager tut = Add<TutorialManager>(Obj("TutorialManager", game));
             RoundCompleteManager rcm = Add<RoundCompleteManager>(Obj("RoundCompleteManager", game));
@@ -305,6 +302,10 @@ namespace Host
             Btn("ButtonReplayTutorial", settings.transform, "REPLAY TUTORIAL", tut.ReplayTutorial, 0, -300);
             Btn("ButtonCloseSettings", settings.transform, "CLOSE", sm.HideSettingsPanel, 0, -500);
             sm.hiddenSettings = UI("HiddenSettings", settings.transform, 0, -700, 200, 80, false);
+            VersionNumber version = Add<VersionNumber>(settings);
+            version.versionText = Label("VersionText", settings.transform, "", 0, -900);
+            version.versionString = "3.0";
+            version.bundleIdentifier = "standin";
 
             GameObject topics = Panel("SelectTopicPanel", hud.transform);
             tm.selectTopicPanel = topics;
@@ -376,7 +377,7 @@ namespace Host
 
             // Cutscenes.
             GameObject cutRoot = Obj("Cutscenes", game);
-            CameraShake shake = Add<CameraShake>(Obj("ShakeRig", game));
+            CameraShake shake = Add<CameraShake>(cam.gameObject);
             GameObject prefabs = Obj("Prefabs", game, false);
             for (int i = 0; i < cutNames.Length; i++)
                 csm.cutscenes.Add(Cutscene(cutNames[i], i, cutRoot.transform, shake, prefabs.transform));

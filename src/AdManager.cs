@@ -48,6 +48,7 @@ public class AdManager : Singleton<AdManager>
 		lastRequestSource = _source;
 
 		AnalyticsManager.Instance.AM_SessionData_AdRequested();
+		AnalyticsManager.Instance.AM_RequestAd(ClueManager.Instance.GetTokenCount());
 
 		if(string.IsNullOrEmpty(zoneId))
 		{

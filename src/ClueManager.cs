@@ -313,6 +313,7 @@ public class ClueManager : Singleton<ClueManager> {
 
 	public void SetTokenCount(int tc){
 		clueTokens = clueTokensTargetValue = tc;
+		UpdateClueBalanceText ();
 	}
 
 	public void SaveClueCount()

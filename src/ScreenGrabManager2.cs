@@ -97,7 +97,7 @@ public class ScreenGrabManager2 : MonoBehaviour
 
         if (anglecurrent <= 0)
         {
-            filename = prefix + "_b" + (-anglecurrent) + ".png";
+            filename = prefix + "_b" + Mathf.Abs(anglecurrent) + ".png";
         }
 
         if (character)

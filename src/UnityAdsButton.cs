@@ -42,6 +42,7 @@ public class UnityAdsButton : MonoBehaviour
     	{
 			//track ad request
 			Singleton<AnalyticsManager>.Instance.AM_SessionData_AdRequested();
+			Singleton<AnalyticsManager>.Instance.AM_RequestAd(Singleton<ClueManager>.Instance.GetTokenCount());
 
 
         	if (String.IsNullOrEmpty(zoneId))

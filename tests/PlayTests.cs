@@ -3,6 +3,7 @@ using DarkTonic.MasterAudio;
 using StandIn;
 using Trollpants.CloudOnce;
 using UnityEngine;
+using UnityEngine.Analytics;
 using UnityEngine.UI;
 using Xunit;
 using static Tests.TestKit;
@@ -33,10 +34,11 @@ namespace Tests
             Assert.False(Active("Curtains"));
             Assert.True(Active("Game"));
             Assert.Contains("MasterAudio: PlaySound Curtains vol 1", MasterAudio.Log);
-            Assert.StartsWith("Version: 3.0_standin_x", Text("VersionText"));
             // A handled sign-in is not taken back by the sign-in timeout.
             Engine.Run(20f);
             Assert.False(Singleton<SaveManager>.Instance.cloudLoginFailed);
+            game.PickTopic().Do("tap ButtonSettings");
+            Assert.Equal("Version: 3.0_standin_x2", Text("VersionText"));
         }
 
         [Fact]
@@ -318,7 +320,9 @@ namespace Tests
             game.Do("tap ButtonGetTokens");
             Assert.Equal("$9.99", Text("TokenCost2"));
             Assert.Equal("125", Text("TokenAmount2"));
+            Singleton<AnalyticsManager>.Instance.SetAnalyticsBitMask(1 << 7);
             game.Do("tap ButtonWatchMovie");
+            Assert.Equal(20, Analytics.Events.Single(e => e.Name == "RequestAd").Data["TokenCount"]);
             game.Do("wait 0.5");
             int shown = int.Parse(Text("TokenBalance"));
             Assert.InRange(shown, 20, 21);

@@ -42,7 +42,9 @@ namespace Tests
             Assert.Contains("CgkI6M23le0JEAIQAQ", Cloud.Achievements.Unlocked);
             game.Do("wait 1");
             int tokens = Singleton<ClueManager>.Instance.GetSaveTokenCount();
+            Singleton<AnalyticsManager>.Instance.SetAnalyticsBitMask(1 << 7);
             game.Do("tap ButtonRoundCompleteExit");
+            Assert.Equal(tokens, Analytics.Events.Single(e => e.Name == "RequestAd").Data["TokenCount"]);
             Assert.False(Active("RoundCompleteHUD"));
             Assert.Equal(tokens + 5, Singleton<ClueManager>.Instance.GetSaveTokenCount());
 
@@ -100,10 +102,10 @@ namespace Tests
 
             game.Do("tap ButtonSettings").Do("tap ButtonSignInOut");
             Assert.False(Questions.HasBeenAnswered("101"));
-            Assert.Equal(20, Singleton<ClueManager>.Instance.GetSaveTokenCount());
+            Assert.Equal("20", Text("TokenBalance"));
             game.Do("tap ButtonSignInOut");
             Assert.True(Questions.HasBeenAnswered("101"));
-            Assert.Equal(19, Singleton<ClueManager>.Instance.GetSaveTokenCount());
+            Assert.Equal("19", Text("TokenBalance"));
         }
 
         [Fact]
@@ -130,7 +132,10 @@ namespace Tests
             Singleton<AnalyticsManager>.Instance.SetAnalyticsBitMask(1);
             game.Do("press Escape");
             Assert.Equal("Quit?", Text("PromptTitle"));
-            game.Do("tap PromptBoxYes");
+            game.Do("tap PromptBoxNo").Do("wait 3");
+            Assert.False(Engine.QuitRequested);
+            Assert.False(Active("PromptBox"));
+            game.Do("press Escape").Do("press Escape");
             Assert.Contains(Analytics.Events, e => e.Name == "SessionData");
             game.Do("wait 3");
             Assert.True(Engine.QuitRequested);
@@ -211,7 +216,6 @@ namespace Tests
         public void CutscenesPlayAndEndThemselves()
         {
             TestKit game = new TestKit().Start().PickTopic().OpenCard("101");
-            Vector3 rig = Find("ShakeRig").transform.localPosition;
             game.Do("tap ButtonCS_Disco");
             Assert.True(Active("Cutscene_Disco"));
             Assert.Equal(943, Find("DiscoVoxMain").GetComponent<ParticleSystem>().particleCount);
@@ -220,7 +224,7 @@ namespace Tests
             game.Do("wait 0.5");
             Assert.Contains("MasterAudio: PlaySound DiscoMusic vol 1", MasterAudio.Log);
             Assert.True(Active("DiscoParticles"));
-            Assert.NotEqual(rig, Find("ShakeRig").transform.localPosition);
+            Assert.NotEqual(0f, Find("MainCamera").transform.position.x);
             game.Do("wait 2");
             Assert.False(Active("Cutscene_Disco"));
 

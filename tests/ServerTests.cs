@@ -81,6 +81,8 @@ namespace Tests
                 Assert.Equal(1, PlayerPrefs.GetInt("ABV"));
                 game.Do("tap ButtonCloseHint");
                 Assert.True(ViewCardPosted(game)); // mask 255
+                game.Do("press Escape").Do("tap ButtonSettings");
+                Assert.Equal("Version: 3.0_standin_1", TestKit.Text("VersionText"));
             }
         }
 

@@ -155,6 +155,10 @@ namespace Tests
             Assert.Equal((1080, 1920), PngSize(Data("MAXIMILIAN_STONEBRIDGE_b45.png")));
             Assert.Equal(315f, Grab.character.transform.eulerAngles.y, 3);
             Assert.Equal(-40f, Grab.anglecurrent);
+            Grab.anglecurrent = 0f;
+            Do("call ScreenGrabManager2 SaveScreenShot_ShareVictory");
+            Engine.Step();
+            Assert.True(File.Exists(Data("MAXIMILIAN_STONEBRIDGE_b0.png")));
             Grab.anglecurrent = 45f; // past -anglemin it goes back to anglemin
             Do("call ScreenGrabManager2 SaveScreenShot_ShareVictory");
             Engine.Step();
