@@ -152,7 +152,11 @@ public class AssetManager : Singleton<AssetManager> {
 
 			string versionString = www.text;
 
-			versionData = JsonUtility.FromJson<myVersionData>(versionString);
+			try {
+				versionData = JsonUtility.FromJson<myVersionData>(versionString);
+			} catch (ArgumentException) {
+				versionData = new myVersionData();
+			}
 
 			if(!versionData.ValidateData()){
 				Debug.LogError ("Version File is Invalid JSON format");
@@ -327,7 +331,7 @@ public class AssetManager : Singleton<AssetManager> {
 				}
 			}
 			
-			if (cardBundle != null) {
+			if (cardBundle != null && bundleLoadsComplete == "LoadOK") {
 				SetBundleVersion (versionData.bundleVersion);
 				if(debug_am){
 					Debug.Log ("*>*>*>*>*>*>*>*SUCCESSFULLY LOADED BUNDLES");

@@ -158,7 +158,7 @@ public class ClueManager : Singleton<ClueManager> {
 	bool BuyClue(int index)
 	{
 		int cost = panelCosts [index];
-		if (clueTokens >= cost) {
+		if (clueTokensTargetValue >= cost) {
 			clueTokensTargetValue -= cost;
 			UpdateClueBalanceText ();
 			return true;
@@ -195,7 +195,7 @@ public class ClueManager : Singleton<ClueManager> {
 			if (BuyClue (index)) {
 				string clueText = cluePanels [index].RevealClue (true);
 				QuestionManager.Instance.RevealClue (index, clueText);
-				clueText = cluePanels [index].RevealClue (true);
+				clueText = cluePanels [index].RevealClue (false);
 
 				switch (index) {
 				case 0:

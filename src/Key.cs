@@ -33,7 +33,7 @@ public class Key : MonoBehaviour, IPointerDownHandler {
             // Keyboard keys act on pointer down and are registered so the manager can enable or
             // disable them by letter; they get no onClick listener.
             Singleton<KeyManager>.Instance.RegisterKey(this);
-        } else if (!processOnKeyDown) {
+        } else if (!processOnKeyDown && button != null) {
             // Keys with processOnKeyDown skip this listener, so OnPointerDown is their only path
             // and a press is not sent twice.
             button.onClick.AddListener(() => Clicker(keyString));
@@ -47,8 +47,8 @@ public class Key : MonoBehaviour, IPointerDownHandler {
 
     public void Clicker(string text) {
         // Disabled keys still receive pointer down events, so this check is what blocks letters
-        // ruled out by EnableKeysByTargetText.
-        if (!button.interactable) {
+        // ruled out by EnableKeysByTargetText. A key without a Button is never disabled.
+        if (button != null && !button.interactable) {
             return;
         }
         if (passButtonName) {

@@ -30,6 +30,7 @@ public class QuestionData
     {
         voxListClue.Clear();
         voxList.Clear();
+        clueList.Clear();
         string[] split = qData.Split(',');
         // Any other field count rejects the line, so no field may itself contain a comma.
         if (split.Length != 6)
@@ -55,7 +56,6 @@ public class QuestionData
         }
         question = split[2];
         answer = split[3];
-        // clueList is not cleared, so decoding twice into the same object adds the clues again.
         string[] clue = split[4].Split('|');
         hasProp = false; // may go away, set to true if the clue containes a voxeladdress, the front display has no clues
         for (int i = 0; i < clue.Length; i++)

@@ -241,8 +241,7 @@ public class QuestionManager : Singleton<QuestionManager>
 
     /// <summary>
     /// Sprites are assigned to questions purely by load order: the nth sprite goes to keyList[n].
-    /// More sprites than questions would index past the end of keyList. Point filtering keeps the
-    /// pixel-art cards sharp.
+    /// Sprites past the last question are left out. Point filtering keeps the pixel-art cards sharp.
     /// </summary>
     private void LoadCardImageSprites_Resources()
     {
@@ -253,6 +252,9 @@ public class QuestionManager : Singleton<QuestionManager>
 
             foreach (Sprite image in allImages)
             {
+                if (index >= keyList.Count)
+                    break;
+
                 if (!imageDictionary.ContainsKey(keyList[index]))
                 {
                     image.texture.filterMode = FilterMode.Point;
@@ -284,7 +286,7 @@ public class QuestionManager : Singleton<QuestionManager>
 
             // The same order-based pairing as the Resources loader applies here, and it relies on
             // the bundle returning sprites in question order.
-            for (int i = 0; i < allImages.Length; i++)
+            for (int i = 0; i < allImages.Length && index < keyList.Count; i++)
             {
                 if (!imageDictionary.ContainsKey(keyList[index]))
                 {
@@ -1060,12 +1062,10 @@ public class QuestionManager : Singleton<QuestionManager>
     /// </summary>
     public void SetRevealedLetters(string _revealed)
     {
-        SetPatternText(_revealed);
-
         // for _ to be space
-        _revealed = _revealed.Replace("_", " ");
+        stResultClueRevealed = _revealed.Replace("_", " ");
 
-        stResultClueRevealed = _revealed;                          
+        SetPatternText(_revealed);
     }
 
     public void SetPatternText(string _patternText)
@@ -1080,7 +1080,7 @@ public class QuestionManager : Singleton<QuestionManager>
 
     /// <summary>
     /// Using the answer as both pattern and typed text leaves no '_' slots, so maxTextEnteredLength
-    /// becomes 0 and the check below passes.
+    /// becomes 0, and stResult, rebuilt before the check below, is the answer, so the check passes.
     /// </summary>
     public void RevealAnswer()
     {
@@ -1088,6 +1088,7 @@ public class QuestionManager : Singleton<QuestionManager>
         keyedText = answerText;
 
         ProcessPatternString();
+        GetTextPattern_Entered();
 
         ProcessEnteredText(true, true);
     }
@@ -1282,7 +1283,7 @@ public class QuestionManager : Singleton<QuestionManager>
                     // typing slots, then clamps the result to 0.
                     if(stResultClueRevealed.Length>0)
                     {
-                        for (int tt = 0; tt <= res_pos; tt++)
+                        for (int tt = 0; tt <= st_pos; tt++)
                         {
                             if (Char.IsLetter(stResultClueRevealed[tt])) res_pos_final -= 1;                                
                         }

@@ -198,7 +198,7 @@ public class RoundCard : MonoBehaviour
             }
         }
 
-        if (backgroundMat && sheenActive)
+        if (sheenActive)
         {
             // this object may be reused, if this is not the original card that was marked, turn the flag off
             if (sheenCardID != this.questionID)
@@ -234,7 +234,10 @@ public class RoundCard : MonoBehaviour
                 }
             }
 
-            backgroundMat.SetTextureOffset("_MainTex", new Vector2(cardSheenOffset, 0.0f));
+            if (backgroundMat)
+            {
+                backgroundMat.SetTextureOffset("_MainTex", new Vector2(cardSheenOffset, 0.0f));
+            }
         }
     }
 }

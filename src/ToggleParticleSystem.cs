@@ -66,7 +66,7 @@ public class ToggleParticleSystem : MonoBehaviour
 								ptcls [i].startSize = 0.1f;
 						}
 
-						ps.SetParticles (ptcls, ps.maxParticles);
+						ps.SetParticles (ptcls, count);
 				}
 		ps.Pause (true);
 		ps.startSize = 0.1f;

@@ -36,10 +36,9 @@ public class TopicManager : Singleton<TopicManager>
 				if (!loadedCards) {
 						LoadTopicDatabase_Resources ();
 				}
-		// A saved index is used as it stands; if the topic list has shrunk, later lookups by
-		// topicIndex can go out of range.
+		// A saved index past the end of a topic list that has shrunk is clamped to its last topic.
 		if (PlayerPrefs.HasKey ("TopicIndex")) {
-			topicIndex = PlayerPrefs.GetInt ("TopicIndex");
+			topicIndex = Mathf.Clamp (PlayerPrefs.GetInt ("TopicIndex"), 0, topicList.Count - 1);
 		}
 
 		// A new topic flag jumps the selection to the last topic and is cleared so it only fires
@@ -194,10 +193,9 @@ public class TopicManager : Singleton<TopicManager>
 
 	void UpdateTopicCompleteness (int _topicIndex)
 	{
-		if (completeText != null) {
+		if ((topicCompleteText.Count > _topicIndex) && (topicCompleteText [_topicIndex] != null)) {
 			string finishText = Singleton<RoundManager>.Instance.GetRoundCompletenessString (topicList [_topicIndex].id);
 						
-			// Indexes topicCompleteText by topic, so it needs at least as many entries as topics.
 			topicCompleteText [_topicIndex].text = finishText;
 		}
 	}

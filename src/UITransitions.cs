@@ -79,6 +79,7 @@ public class UITransitions : MonoBehaviour
 				GameManager.GameMode targetGameMode = Singleton<GameManager>.Instance.gameMode;
 		
 				if (modeOffsetOverridesDictionary.ContainsKey (targetGameMode)) {
+						targetOnscreen = true;
 						if (modeOffsetOverridesDictionary [targetGameMode].aspectCorrect) {
 							// Maps aspect 9:16 to 0 and 3:4 to 1; 0.6875, halfway between, gives
 							// 0.5 and the midpoint of vOffset and vOffset2.

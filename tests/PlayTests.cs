@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using DarkTonic.MasterAudio;
 using StandIn;
@@ -37,6 +38,9 @@ namespace Tests
             // A handled sign-in is not taken back by the sign-in timeout.
             Engine.Run(20f);
             Assert.False(Singleton<SaveManager>.Instance.cloudLoginFailed);
+            // The refused version request comes back on the real clock.
+            while (Singleton<AssetManager>.Instance.versionData.bundleVersion == -1)
+                Engine.Step();
             game.PickTopic().Do("tap ButtonSettings");
             Assert.Equal("Version: 3.0_standin_x2", Text("VersionText"));
         }
@@ -85,6 +89,13 @@ namespace Tests
             // The same saved seed gives the same order after a restart.
             new TestKit(game.DataPath).Start();
             Assert.Equal(order, Singleton<RoundManager>.Instance.roundCards.Select(c => c.questionID).ToArray());
+
+            // A card image past the last question is left out.
+            WithResources(res => File.Copy(Path.Combine(res, "CardImages", "c00.png"), Path.Combine(res, "CardImages", "c48.png")), () =>
+            {
+                new TestKit().Start();
+                Assert.True(Singleton<ManagerManager>.Instance.questionManagerReady);
+            });
         }
 
         [Fact]
@@ -102,6 +113,11 @@ namespace Tests
 
             new TestKit(game.DataPath).Start();
             Assert.Equal("Pop Idols", Text("TopicTitle"));
+
+            // A saved topic past the end of the list gives the last topic.
+            PlayerPrefs.SetInt("TopicIndex", 5);
+            new TestKit(game.DataPath).Start();
+            Assert.Equal("Sports Heroes", Text("TopicTitle"));
         }
 
         [Fact]
@@ -198,6 +214,14 @@ namespace Tests
             Assert.Equal("NORA ____", Text("AnswerPattern"));
             game.Do("tap CLEAR");
             Assert.Equal("____ ____", Text("AnswerPattern"));
+            // A keyboard key without a Button sends its name.
+            Key bare = new GameObject("N").AddComponent<Key>();
+            bare.isKeyboardKey = true;
+            game.Do("wait 0.1");
+            bare.OnPointerDown(null);
+            Assert.Equal("N___ ____", Text("AnswerPattern"));
+            Object.Destroy(bare.gameObject);
+            game.Do("tap CLEAR");
             game.Type("NORAVALE");
             // Tapping the second letter of the answer moves the cursor there; A overwrites it.
             game.Do("tap ButtonGUESS " + (0.5f + (1 - 4f) / 15.5f).ToString(System.Globalization.CultureInfo.InvariantCulture) + " 0.125");
@@ -311,6 +335,16 @@ namespace Tests
             game.Do("tap ButtonClue").Do("tap ButtonClue_3");
             game.Do("tap PromptBoxYes");
             Assert.True(Active("GetTokensPanel"));
+
+            // An empty clue reveals the whole answer.
+            WithResources(res => File.WriteAllText(Path.Combine(res, "CelebQuestionsV3.csv"),
+                File.ReadAllText(Path.Combine(res, "CelebQuestionsV3.csv")).Replace("R:N___ V___|K:,", "R:N___ V___|,")), () =>
+            {
+                TestKit g = new TestKit().Start().PickTopic().OpenCard("101").Do("tap ButtonClue");
+                foreach (string b in new[] { "ButtonClue_0", "ButtonClue_1", "ButtonClue_2", "ButtonClue_3" })
+                    g.Do("tap " + b);
+                Assert.True(Questions.HasBeenAnswered("101"));
+            });
         }
 
         [Fact]

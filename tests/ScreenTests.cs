@@ -241,10 +241,15 @@ namespace Tests
         public void ScreenBehavioursSlideFadeFlashPulseScrollSwitchAndRotate()
         {
             TestKit game = new TestKit().Start().PickTopic();
+            // An element off screen in the round comes on at its override position in View and stays.
+            Find("AnsweredButtons").GetComponent<UITransitions>().modeOffsetOverridesDictionary[GameManager.GameMode.View]
+                = new UIModeOffset { vOffset = new Vector3(0, -300, 0) };
             Material bg = Find("Background").GetComponent<Renderer>().material;
             Color roundColor = bg.color;
             Assert.True(Find("Background").transform.localScale.x > 1f);
             game.OpenCard("101").Do("wait 1");
+            Assert.True(Active("AnsweredButtons"));
+            Assert.Equal(-300f, Find("AnsweredButtons").GetComponent<RectTransform>().anchoredPosition3D.y, 1);
             Assert.False(Active("RoundPanel"));
             Assert.False(Active("KeyboardPanel"));
             Assert.NotEqual(roundColor, bg.color);

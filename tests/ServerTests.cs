@@ -104,6 +104,14 @@ namespace Tests
                 game.Start(3f, server.Host);
                 Assert.Contains("SetBundlesLoadsComplete LoadOK", Engine.Log);
                 Assert.Equal(2, PlayerPrefs.GetInt("ABV"));
+
+                // A failed download keeps the old bundle and its version, so the next start tries again.
+                File.WriteAllText(server.VersionFile, File.ReadAllText(server.VersionFile).Replace("\"bundleVersion\": 2", "\"bundleVersion\": 3"));
+                File.Delete(Path.Combine(Path.GetDirectoryName(server.VersionFile), "cardbundleAndroid3"));
+                game.Start(3f, server.Host);
+                Assert.Contains(Engine.Log, l => l.StartsWith("SetBundlesLoadsComplete LoadError:"));
+                Assert.Equal("Server Movie Stars", TestKit.Text("TopicTitle"));
+                Assert.Equal(2, PlayerPrefs.GetInt("ABV"));
             }
         }
 
@@ -125,6 +133,7 @@ namespace Tests
             {
                 File.WriteAllText(server.VersionFile, json);
                 TestKit game = new TestKit().Start(3f, server.Host);
+                Assert.Contains("SetBundlesLoadsComplete UptoDate", Engine.Log);
                 Assert.Equal("Movie Stars", TestKit.Text("TopicTitle"));
                 Assert.False(File.Exists(Path.Combine(game.DataPath, "BundleData")));
                 Assert.False(PlayerPrefs.HasKey("ABV"));

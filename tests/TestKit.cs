@@ -52,6 +52,22 @@ namespace Tests
             return this;
         }
 
+        /// Runs play on a copy of the game's Resources folder that change has edited.
+        public static void WithResources(Action<string> change, Action play)
+        {
+            string original = Resources.Root, copy = Path.Combine(Root, Guid.NewGuid().ToString("N") + "-res");
+            foreach (string f in Directory.GetFiles(original, "*", SearchOption.AllDirectories))
+            {
+                string to = Path.Combine(copy, Path.GetRelativePath(original, f));
+                Directory.CreateDirectory(Path.GetDirectoryName(to));
+                File.Copy(f, to);
+            }
+            change(copy);
+            Resources.Root = copy;
+            try { play(); }
+            finally { Resources.Root = original; }
+        }
+
         public TestKit Do(string command)
         {
             Program.Run(Scene, command);
