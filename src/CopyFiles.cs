@@ -18,11 +18,12 @@ public class CopyFiles : MonoBehaviour
 
         string readLine;
         using (sr)
+        using (sw)
         {
             do
             {
                 readLine = sr.ReadLine();
-                if (readLine != null)
+                if (readLine != null && readLine.Contains(","))
                 {
                     // split up columns by comma
                     string[] splitArray = readLine.Split(',');

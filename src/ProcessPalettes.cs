@@ -182,10 +182,10 @@ public class ProcessPalettes : MonoBehaviour
         TextAsset t = (TextAsset)Resources.Load(info[0]) as TextAsset;
         if (t == null)
             Debug.LogError("Error in " + filename[loadIndex]);
-        Stream mstream = new MemoryStream((t.bytes));
+        Stream mstream = new MemoryStream(t == null ? new byte[0] : t.bytes);
         BinaryReader bRead = new BinaryReader(mstream);
         List<Color> colorList = new List<Color>();
-        MagicaVoxelData[] data = FromMagica(bRead, ref colorList);
+        MagicaVoxelData[] data = t == null ? null : FromMagica(bRead, ref colorList);
         Vector3 pos = Vector3.zero;
         Vector2 min = new Vector2(float.MaxValue, float.MaxValue);
         Vector2 max = new Vector2(float.MinValue, float.MinValue);
@@ -260,6 +260,7 @@ public class ProcessPalettes : MonoBehaviour
                 maxHeight = h;
                 maxHeightVox = t.name;
             }
+            Destroy(iconTexture);
             iconTexture = new Texture2D(xSpace, ySpace, TextureFormat.RGBA32, true);
             iconTexture.filterMode = FilterMode.Point;
             iconTexture.Apply(true);
@@ -298,7 +299,7 @@ public class ProcessPalettes : MonoBehaviour
                 string dString = Singleton<RoundManager>.Instance.DecodeString(eString);
                 string filePath = Application.dataPath + "/cardtextures/resources/Single/i_" + eString;
                 Debug.Log(fname + "->" + eString + " -> " + dString + ":" + filePath);
-                if (!File.Exists(filePath) || overwrite)
+                if (!File.Exists(filePath + ".png") || overwrite)
                 {
                     byte[] bytes = iconTexture.EncodeToPNG();
                     File.WriteAllBytes(filePath + ".png", bytes);
@@ -331,8 +332,8 @@ public class ProcessPalettes : MonoBehaviour
 
     public void StartThumbnailProcessing()
     {
-        // Starts a run with a cleared 512x512 sheet; loadIndex is -1 so the first LoadNextVoxel
-        // loads entry 0.
+        // Starts a run with a cleared 512x512 sheet from its top-left cell; loadIndex is -1 so the
+        // first LoadNextVoxel loads entry 0.
         bigTexture = new Texture2D(512, 512, TextureFormat.ARGB32, false);
         Color clear = new Color(0f, 0f, 0f, 0f);
         Color[] cols = new Color[512 * 512];
@@ -341,6 +342,8 @@ public class ProcessPalettes : MonoBehaviour
             cols[i] = clear;
         }
         bigTexture.SetPixels(cols);
+        row = (512 / ySpace) - 1;
+        col = 0;
         loadIndex = -1;
         LoadFileListFromQuestionData();
         processFiles = true;
@@ -493,6 +496,7 @@ public class ProcessPalettes : MonoBehaviour
             sw.Write(g);
             sw.Write(b);
 	    }
+	    sw.Close();
 
 
 	}
@@ -523,8 +527,11 @@ public class ProcessPalettes : MonoBehaviour
                 ps.SetParticles(newParticles, ps.maxParticles);
             }
             initialisedPosition = true;
-            ps.Pause(true);
-            ps.startSize = 1.0f;
+            if (ps != null)
+            {
+                ps.Pause(true);
+                ps.startSize = 1.0f;
+            }
 
 
         }
@@ -533,7 +540,7 @@ public class ProcessPalettes : MonoBehaviour
 
             // Shows the first 256 unique colours as a 16x16 grid; unused slots turn magenta.
             psPalette.maxParticles = 16*16;
-            psPalette.Emit(ps.maxParticles);
+            psPalette.Emit(psPalette.maxParticles);
             psPalette.Pause(true);
             ParticleSystem.Particle[] newParticles = new ParticleSystem.Particle[psPalette.maxParticles];
             int loop = 0;
@@ -548,7 +555,7 @@ public class ProcessPalettes : MonoBehaviour
                     newParticles[loop].startSize = scale;
                     loop++;
                 }
-                 psPalette.SetParticles(newParticles, ps.maxParticles);
+                 psPalette.SetParticles(newParticles, psPalette.maxParticles);
             }
            
            psPalette.Pause(true);
@@ -616,7 +623,7 @@ public class ProcessPalettes : MonoBehaviour
         
         destDir = destDir.Replace("/", "\\");
         StreamReader LoadStreamReader = new StreamReader(csv, System.Text.Encoding.Default);
-        StreamWriter MakeStreamWriter = new StreamWriter(bat);
+        using StreamWriter MakeStreamWriter = new StreamWriter(bat);
         if (LoadStreamReader == null || MakeStreamWriter == null)
         {
             Debug.LogError("READER OR WRITER FAILED");
@@ -647,8 +654,11 @@ public class ProcessPalettes : MonoBehaviour
                 string[] parts = line.Split(',');
                 string src = srcDir[0];
                 string qID = parts[0];
-                if (qID.Length == 0)
+                if (qID.Length == 0 || parts.Length < 2)
+                {
                    Debug.LogError("WHOOPS LINE ERROR");
+                   continue;
+                }
                 // The first character of the question id picks the source folder: '2' for
                 // celebsV2, '3' for OSCARS, anything else celebs.
                 char loadSelector = qID[0];

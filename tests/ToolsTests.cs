@@ -60,6 +60,7 @@ namespace Tests
         {
             TestKit.Find("SimpleScreenGrab").SetActive(false); // its Space capture is tested below
             ProcessPalettes pp = Object.FindObjectOfType<ProcessPalettes>();
+            Assert.Equal(256, pp.psPalette.particleCount); // the palette view is full before any model
             // 22 questions: a short run (the sheet is rewritten each model) that wraps a row of 21.
             string[] ids = Qm.keyList.Take(22).ToArray();
             foreach (string id in Qm.keyList.Skip(22))
@@ -95,11 +96,15 @@ namespace Tests
                 Assert.Equal((24, 24), PngSize(icon + ".png"));
                 Assert.Equal(0xD8FF, BitConverter.ToUInt16(File.ReadAllBytes(icon + ".jpg")));
             }
+            // The second run, too, starts at the top-left cell.
+            Assert.Equal(px, Enumerable.Range(0, 576).Select(p => pp.bigTexture.GetPixel(p % 24, 20 * 24 + p / 24)));
         }
 
         [Fact]
         public void MakeXCopyBatchFileCopiesEveryQuestionsModels()
         {
+            string csv = @"C:\Users\devuser\Dropbox\CelebritySquares\Questions\CelebQuestionsV3.csv";
+            File.WriteAllText(csv, File.ReadAllText(csv).Replace("\n102,", "\n\n102,") + "\n"); // blank lines are skipped
             Do("call ProcessPalettes MakeXCopyBatchFile");
             string[] bat = Lines(@"C:\Users\devuser\Dropbox\CelebritySquares\Questions\copyusedfilesV3.bat");
             string dest = Application.dataPath.Replace("/", "\\") + "\\Resources\\";
