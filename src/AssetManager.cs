@@ -153,7 +153,7 @@ public class AssetManager : Singleton<AssetManager> {
 			string versionString = www.text;
 
 			try {
-				versionData = JsonUtility.FromJson<myVersionData>(versionString);
+				versionData = JsonUtility.FromJson<myVersionData>(versionString) ?? new myVersionData();
 			} catch (ArgumentException) {
 				versionData = new myVersionData();
 			}

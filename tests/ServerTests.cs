@@ -125,6 +125,7 @@ namespace Tests
         }
 
         [Theory]
+        [InlineData("")]
         [InlineData("{ \"bundleVersion\": 1, oops")]
         [InlineData("{ \"bundleVersion\": 1, \"analyticsMask\": 255 }")]
         public void WithInvalidVersionJsonTheGameUsesResources(string json)
