@@ -1080,15 +1080,16 @@ public class QuestionManager : Singleton<QuestionManager>
 
     /// <summary>
     /// Using the answer as both pattern and typed text leaves no '_' slots, so maxTextEnteredLength
-    /// becomes 0, and stResult, rebuilt before the check below, is the answer, so the check passes.
+    /// becomes 0. stResult is set to the answer first, as in ForceCorrectAnswerGiven, so the check
+    /// below passes.
     /// </summary>
     public void RevealAnswer()
     {
         patternText = answerText;
         keyedText = answerText;
+        stResult = answerText;
 
         ProcessPatternString();
-        GetTextPattern_Entered();
 
         ProcessEnteredText(true, true);
     }
