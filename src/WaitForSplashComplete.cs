@@ -37,12 +37,12 @@ public class WaitForSplashComplete : Singleton<WaitForSplashComplete>
 
 
 		float fov = cam.fieldOfView;
-		// Turns the vertical field of view into a horizontal one: degrees to radians, tangent
-		// divided by aspect, then back to degrees.
-		float num = fov * 0.017453292f;
-		float num2 = Mathf.Tan (num * 0.5f) / cam.aspect ;
-		float num3 = Mathf.Atan (num2) * 2f;
-		cam.fieldOfView = num3 * 57.29578f;
+		// Takes the field of view as a horizontal angle and sets the vertical one that gives it at
+		// this aspect: degrees to radians, tangent divided by aspect, then back to degrees.
+		float fovRad = fov * Mathf.Deg2Rad;
+		float halfTan = Mathf.Tan (fovRad * 0.5f) / cam.aspect ;
+		float newFovRad = Mathf.Atan (halfTan) * 2f;
+		cam.fieldOfView = newFovRad * Mathf.Rad2Deg;
 
 
 		// Handlers are attached before Initialize so an early sign-in result is not missed.
@@ -82,7 +82,7 @@ public class WaitForSplashComplete : Singleton<WaitForSplashComplete>
 			
 					// On timeout it falls back to local save and holds the failure message for 3
 					// seconds before hiding.
-					if (loginForceTimeOut <= 0.0d) {
+					if (loginForceTimeOut <= 0) {
 						Singleton<SaveManager>.Instance.cloudLoginFailed = true;
 						SignInChangedHandler(false);//false
 						Singleton<StartProgressManager>.Instance.SetInitialiseText("Sign in failed!\nUsing local save", 3f, true);
