@@ -119,7 +119,7 @@ public class ProcessPalettes : MonoBehaviour
         return singleOutput;
     }
 
-    string GetHSVName(Color col)
+    string GetRGBName(Color col)
     {
         // Key is the "R G B" values in 0..255 with ceiling rounding, e.g. (1, 0.5, 0) gives "255
         // 128 0".
@@ -131,7 +131,7 @@ public class ProcessPalettes : MonoBehaviour
     }
     void LoadVoxel()
     {
-        TextAsset t = (TextAsset)Resources.Load(filename[loadIndex]) as TextAsset;
+        TextAsset t = (TextAsset)Resources.Load(filename[loadIndex]);
 		Stream mstream = new MemoryStream((t.bytes));
 		BinaryReader bRead = new BinaryReader(mstream);
         List<Color> colorList = new List<Color>();
@@ -144,15 +144,15 @@ public class ProcessPalettes : MonoBehaviour
         {
             for (int i = 0; i < data.Length;i++)
             {
-				MagicaVoxelData ddd = data[i];
+				MagicaVoxelData voxel = data[i];
 
-                pos.x = ddd.x;
+                pos.x = voxel.x;
                 // Magica is Z-up and Unity is Y-up, so the file's z becomes the height and y
                 // becomes the depth.
-                pos.y = ddd.z;
-                pos.z = ddd.y;
+                pos.y = voxel.z;
+                pos.z = voxel.y;
                 //if this is our magic marker save it off and discard it
-                if (colorList[ddd.color - 1].g > 0.99f && colorList[ddd.color - 1].r < 0.01f && colorList[ddd.color - 1].b < 0.01f)
+                if (colorList[voxel.color - 1].g > 0.99f && colorList[voxel.color - 1].r < 0.01f && colorList[voxel.color - 1].b < 0.01f)
                 {
                     vCentrePos = pos;
                     continue;                    
@@ -160,11 +160,11 @@ public class ProcessPalettes : MonoBehaviour
                 // Shifts each voxel by half a cell so the particle sits in the middle of its cell.
                 pos += offset;
                 {
-					ParticleData p = new ParticleData(pos,colorList[ddd.color-1],1.0f);
-                    string colName = GetHSVName(colorList[ddd.color - 1]);
+					ParticleData p = new ParticleData(pos,colorList[voxel.color-1],1.0f);
+                    string colName = GetRGBName(colorList[voxel.color - 1]);
                     if (!colorPalette.ContainsKey(colName))
                     {
-                        colorPalette.Add(colName, colorList[ddd.color - 1]);
+                        colorPalette.Add(colName, colorList[voxel.color - 1]);
                         colorPaletteList.Add(colName);
                     }
 					particleData.Add(p);
@@ -179,7 +179,7 @@ public class ProcessPalettes : MonoBehaviour
         // info[0] is the resource name of the model; info[1] is the question id used to name the
         // output.
         string [] info = filename[loadIndex].Split('|');
-        TextAsset t = (TextAsset)Resources.Load(info[0]) as TextAsset;
+        TextAsset t = (TextAsset)Resources.Load(info[0]);
         if (t == null)
             Debug.LogError("Error in " + filename[loadIndex]);
         Stream mstream = new MemoryStream(t == null ? new byte[0] : t.bytes);
@@ -204,19 +204,19 @@ public class ProcessPalettes : MonoBehaviour
             }
             for (int i = 0; i < data.Length; i++)
             {
-                MagicaVoxelData ddd = data[i];
+                MagicaVoxelData voxel = data[i];
 
-                pos.x = ddd.x;
-                pos.y = ddd.z;
-                pos.z = ddd.y;
+                pos.x = voxel.x;
+                pos.y = voxel.z;
+                pos.z = voxel.y;
                 //if this is our magic marker note it and discard it
-                if (colorList[ddd.color - 1].g > 0.99f && colorList[ddd.color - 1].r < 0.01f && colorList[ddd.color - 1].b < 0.01f)
+                if (colorList[voxel.color - 1].g > 0.99f && colorList[voxel.color - 1].r < 0.01f && colorList[voxel.color - 1].b < 0.01f)
                 {
                     foundGreenMarker = true;
                     continue;
                 }
                 // Pure magenta entries are reported but still drawn.
-                if (colorList[ddd.color - 1].g < 0.01f && colorList[ddd.color - 1].r > 0.99f && colorList[ddd.color - 1].b > 0.99f)
+                if (colorList[voxel.color - 1].g < 0.01f && colorList[voxel.color - 1].r > 0.99f && colorList[voxel.color - 1].b > 0.99f)
                 {
                     Debug.LogError("MAGENTA MARKER IN THIS ONE");
                 }
@@ -226,7 +226,7 @@ public class ProcessPalettes : MonoBehaviour
                 max.y = (max.y > pos.y ? max.y : pos.y);
                 {
 
-                    ParticleData p = new ParticleData(pos, colorList[ddd.color - 1], 1.0f);
+                    ParticleData p = new ParticleData(pos, colorList[voxel.color - 1], 1.0f);
                     particleData.Add(p);
                 }
             }
@@ -268,7 +268,7 @@ public class ProcessPalettes : MonoBehaviour
             Color[] cols = new Color[xSpace * ySpace];
             for (int x = 0; x < (xSpace * ySpace); x++)
             {
-                cols[x] = new Color(0f, 0f, 0f, 0f);
+                cols[x] = Color.clear;
             }
             iconTexture.SetPixels(cols);
             for (int p = 0; p < particleData.Count; p++)
@@ -335,7 +335,7 @@ public class ProcessPalettes : MonoBehaviour
         // Starts a run with a cleared 512x512 sheet from its top-left cell; loadIndex is -1 so the
         // first LoadNextVoxel loads entry 0.
         bigTexture = new Texture2D(512, 512, TextureFormat.ARGB32, false);
-        Color clear = new Color(0f, 0f, 0f, 0f);
+        Color clear = Color.clear;
         Color[] cols = new Color[512 * 512];
         for (int i = 0; i < 512 * 512; i++)
         {
@@ -393,7 +393,7 @@ public class ProcessPalettes : MonoBehaviour
 	{
 		ushort[] palette = null;
 
-        MagicaVoxelData[] sv = null;
+        MagicaVoxelData[] voxels = null;
 		// magic
 		string signature = new string(stream.ReadChars(4));
 		int version = stream.ReadInt32();
@@ -408,13 +408,13 @@ public class ProcessPalettes : MonoBehaviour
 
 			while (stream.BaseStream.Position < stream.BaseStream.Length)
 			{
-				char[] chunckId = stream.ReadChars(4);
+				char[] chunkId = stream.ReadChars(4);
 				int chunkSize = stream.ReadInt32();
 				// For MAIN the header is read and its children are then walked as ordinary chunks
 				// in the same loop.
 				int childChunks = stream.ReadInt32();
 
-				string chunkName = new string(chunckId);
+				string chunkName = new string(chunkId);
 
 				// size chunk
 				if (chunkName == "SIZE")
@@ -437,10 +437,10 @@ public class ProcessPalettes : MonoBehaviour
 				{
 					int count = stream.ReadInt32();// *voxel(4) -- voxel count
 
-					sv = new MagicaVoxelData[count];
-					for (int index = 0; index < sv.Length; index++)
+					voxels = new MagicaVoxelData[count];
+					for (int index = 0; index < voxels.Length; index++)
 					{
-						sv[index] = new MagicaVoxelData(stream,subsample);
+						voxels[index] = new MagicaVoxelData(stream,subsample);
                         
 					}
 				}
@@ -468,12 +468,12 @@ public class ProcessPalettes : MonoBehaviour
                 }
 			}
 
-			// A file without an XYZI chunk leaves sv null here.
-			if (sv.Length == 0)
+			// A file without an XYZI chunk leaves voxels null here.
+			if (voxels.Length == 0)
 				return null;
 		}
 
-		return sv;
+		return voxels;
 	}
 
     void OnGUI()
@@ -482,10 +482,10 @@ public class ProcessPalettes : MonoBehaviour
     }	
 	void WritePalette()
     {
-	    string outputDirectory = @"C:\Users\devuser\Dropbox\Draredex\MagicaVoxel\vox\celebsOut\palette.bytes";
-	    File.Delete(outputDirectory);
+	    string paletteFilePath = @"C:\Users\devuser\Dropbox\Draredex\MagicaVoxel\vox\celebsOut\palette.bytes";
+	    File.Delete(paletteFilePath);
 	    // Writes 3 bytes per unique colour, in the sorted key order of colorPaletteList.
-	    BinaryWriter sw = new BinaryWriter(File.Open(outputDirectory, FileMode.CreateNew));
+	    BinaryWriter sw = new BinaryWriter(File.Open(paletteFilePath, FileMode.CreateNew));
 	    for (int i = 0; i < colorPaletteList.Count; i++)
 	    {
 	        Color c =  colorPalette[colorPaletteList[i]];
@@ -580,11 +580,11 @@ public class ProcessPalettes : MonoBehaviour
         bytesWritten += 2;
         for (int i = 0; i < particleData.Count; i++)
         {
-            byte r = (byte)(particleData[i].vPosition.x);
-            byte g = (byte)(particleData[i].vPosition.y);
-            byte b = (byte)(particleData[i].vPosition.z);
+            byte x = (byte)(particleData[i].vPosition.x);
+            byte y = (byte)(particleData[i].vPosition.y);
+            byte z = (byte)(particleData[i].vPosition.z);
             byte pal = 0; 
-            ushort v = (ushort)(((r & 31) << 10) | ((g & 31) << 5) | (b & 31));
+            ushort v = (ushort)(((x & 31) << 10) | ((y & 31) << 5) | (z & 31));
             byte byteL = (byte)(v & 0xff);
             byte byteH = (byte)(v>>8 & 0xff);
             streamWrite.Write(byteL);
