@@ -4,9 +4,9 @@ public class BringToFront : MonoBehaviour {
 
 	void OnEnable () {
 		transform.SetAsLastSibling ();
-		RectTransform a = GetComponent<RectTransform> ();
-		if (a) {
-			a.SetAsLastSibling ();
+		RectTransform rectTransform = GetComponent<RectTransform> ();
+		if (rectTransform) {
+			rectTransform.SetAsLastSibling ();
 		}
 	}
 	

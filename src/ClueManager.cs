@@ -59,11 +59,11 @@ public class ClueManager : Singleton<ClueManager> {
 	}
 
 	public void UpdateTokenText(){
-		string Text2_9_99Token = IAPManager.Instance.GetPurchasePrice("com.seltetia.guessystars.cluetokensx50");
-		string TextA9_99Token = IAPManager.Instance.GetPurchasePrice("com.seltetia.guessystars.cluetokensx125");
+		string Text2_99Token = IAPManager.Instance.GetPurchasePrice("com.seltetia.guessystars.cluetokensx50");
+		string Text9_99Token = IAPManager.Instance.GetPurchasePrice("com.seltetia.guessystars.cluetokensx125");
 		string Text19_99Token = IAPManager.Instance.GetPurchasePrice("com.seltetia.guessystars.cluetokensx250");
 
-		if (Text2_9_99Token == string.Empty || TextA9_99Token == string.Empty || Text19_99Token == string.Empty) {
+		if (Text2_99Token == string.Empty || Text9_99Token == string.Empty || Text19_99Token == string.Empty) {
 			foreach (GameObject g in adPanels) {
 				g.SetActive (false);
 			}
@@ -76,11 +76,11 @@ public class ClueManager : Singleton<ClueManager> {
 		}
 
 		if (tokenCostText [0]) {
-			tokenCostText [0].text = Text2_9_99Token;
+			tokenCostText [0].text = Text2_99Token;
 		}
 
 		if (tokenCostText [1]) {
-			tokenCostText [1].text = TextA9_99Token;
+			tokenCostText [1].text = Text9_99Token;
 		}
 
 		if (tokenCostText [2]) {

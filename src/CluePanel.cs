@@ -43,10 +43,10 @@ public class CluePanel : MonoBehaviour
         // already has entries.
         if (dictSprites.Count == 0)
         {
-            foreach (Sprite obj in sprites)
+            foreach (Sprite sprite in sprites)
             {
                 // Dictionary.Add throws on a duplicate sprite name.
-                dictSprites.Add(obj.name, obj);
+                dictSprites.Add(sprite.name, sprite);
                 atLeastOne = true;
             }
         }
@@ -59,9 +59,9 @@ public class CluePanel : MonoBehaviour
         bool atLeastOne = false;
         if (dictSprites.Count == 0)
         {
-            foreach (Sprite obj in sprites)
+            foreach (Sprite sprite in sprites)
             {
-                dictSprites.Add(obj.name, obj);
+                dictSprites.Add(sprite.name, sprite);
                 atLeastOne = true;
             }
         }

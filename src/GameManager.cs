@@ -313,16 +313,16 @@ public class GameManager : Singleton<GameManager>
             Color col;
             // A palette key is mapped to its hex value. Any other string goes straight to
             // TryParseHtmlString, and if that parse fails, targetColor keeps its previous value.
-            string coldString = QuestionManager.Instance.GetActiveQuestionData().bgColor;
+            string colorString = QuestionManager.Instance.GetActiveQuestionData().bgColor;
 
-            if (bgPalette.ContainsKey(coldString))
+            if (bgPalette.ContainsKey(colorString))
             {
-                coldString = bgPalette[coldString];
+                colorString = bgPalette[colorString];
             }
             
 
 
-            if (ColorUtility.TryParseHtmlString(coldString, out col))
+            if (ColorUtility.TryParseHtmlString(colorString, out col))
             {
                 targetColor = col;
             }

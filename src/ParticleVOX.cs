@@ -31,14 +31,14 @@ public class ParticleVOX : MonoBehaviour
     {
         List<ParticleSystem.Particle> particles = new List<ParticleSystem.Particle>();
         width = 0;
-        TextAsset t = Resources.Load(voxName) as TextAsset;
-        if (t == null)
+        TextAsset voxAsset = Resources.Load(voxName) as TextAsset;
+        if (voxAsset == null)
         {
             Debug.LogError("Missing voxel model " + voxName);
             return particles;
         }
         List<Color> colorList = new List<Color>();
-        ProcessPalettes.MagicaVoxelData[] data = ProcessPalettes.FromMagica(new BinaryReader(new MemoryStream(t.bytes)), ref colorList);
+        ProcessPalettes.MagicaVoxelData[] data = ProcessPalettes.FromMagica(new BinaryReader(new MemoryStream(voxAsset.bytes)), ref colorList);
         if (data == null)
         {
             return particles;
@@ -75,14 +75,14 @@ public class ParticleVOX : MonoBehaviour
         {
             return;
         }
-        ParticleSystem.Particle[] array = particles.ToArray();
-        for (int i = 0; i < array.Length; i++)
+        ParticleSystem.Particle[] particleArray = particles.ToArray();
+        for (int i = 0; i < particleArray.Length; i++)
         {
-            array[i].position -= centre;
-            array[i].velocity = Vector3.zero;
+            particleArray[i].position -= centre;
+            particleArray[i].velocity = Vector3.zero;
         }
-        ps.maxParticles = array.Length;
-        ps.SetParticles(array, array.Length);
+        ps.maxParticles = particleArray.Length;
+        ps.SetParticles(particleArray, particleArray.Length);
         ps.Pause(true);
     }
 

@@ -129,18 +129,18 @@ public class QuestionManager : Singleton<QuestionManager>
                 newString = textQuestionString.Substring(0, index);
 
                 string suffixString = textQuestionString.Substring(index, textQuestionString.Length - index);
-                string suffixString2 = string.Empty;
+                string maskedSuffix = string.Empty;
 
                 for (int i = 0; i < suffixString.Length; i++)
                 {
-                    suffixString2 += ((suffixString[i] == ' ') ? ' ' : '£');
+                    maskedSuffix += ((suffixString[i] == ' ') ? ' ' : '£');
 
                     if ((Singleton<GameManager>.Instance.gameMode == GameManager.GameMode.View ||
                          Singleton<GameManager>.Instance.gameMode == GameManager.GameMode.Question ) && suffixString[i] != ' ')
                         AudioManager.Play("KeyboardClick");
                 }
 
-                newString += suffixString2;
+                newString += maskedSuffix;
 
                 textQuestion.text = newString;
                 index++;
@@ -604,18 +604,18 @@ public class QuestionManager : Singleton<QuestionManager>
     private string GetHighlightTextPattern(string answertext)
     {
         string pattern = string.Empty;
-        int keed = 0;
+        int slotIndex = 0;
 
         for (int i = 0; i < answertext.Length; i++)
         {
             if (Char.IsLetter(answertext[i]))
             {
-                if (keed == keyPos)
+                if (slotIndex == keyPos)
                     pattern += "_";
                 else
                     pattern += " ";
 
-                keed++;
+                slotIndex++;
             }
             else if (answertext[i] == '~')
             {
@@ -783,12 +783,12 @@ public class QuestionManager : Singleton<QuestionManager>
         }
         else
         {
-            char[] createIt = keyedText.ToCharArray();
+            char[] keyedChars = keyedText.ToCharArray();
             
-            if (keyPos < createIt.Length)
+            if (keyPos < keyedChars.Length)
             {
-                createIt[keyPos] = newChar;
-                keyedText = new string(createIt);
+                keyedChars[keyPos] = newChar;
+                keyedText = new string(keyedChars);
             }
         }
         
@@ -806,7 +806,7 @@ public class QuestionManager : Singleton<QuestionManager>
         System.Text.StringBuilder pattern = new System.Text.StringBuilder(patternText);
         System.Text.StringBuilder entered = new System.Text.StringBuilder(keyedText);
 
-        int keed = 0;
+        int slotIndex = 0;
         
         stResult = string.Empty;
         
@@ -814,10 +814,10 @@ public class QuestionManager : Singleton<QuestionManager>
         {
             if (pattern[i] == '_')
             {
-                if (entered.Length > keed)
+                if (entered.Length > slotIndex)
                 {
-                    stResult += entered[keed];
-                    keed++;
+                    stResult += entered[slotIndex];
+                    slotIndex++;
                 }
                 else
                 {
@@ -850,7 +850,7 @@ public class QuestionManager : Singleton<QuestionManager>
         System.Text.StringBuilder pattern = new System.Text.StringBuilder(patternText);
         System.Text.StringBuilder entered = new System.Text.StringBuilder(keyedText);
 
-        int keed = 0;
+        int slotIndex = 0;
 
         stResultHighlight = string.Empty;
 
@@ -858,11 +858,11 @@ public class QuestionManager : Singleton<QuestionManager>
         {
             if (pattern[i] == '_')
             {
-                if (keed == keyPos)
+                if (slotIndex == keyPos)
                 {
-                    if (entered.Length > keed)
+                    if (entered.Length > slotIndex)
                     {
-                        stResultHighlight += entered[keed];
+                        stResultHighlight += entered[slotIndex];
                     }
                     else
                     {
@@ -874,7 +874,7 @@ public class QuestionManager : Singleton<QuestionManager>
                     stResultHighlight += " ";
                 }
 
-                keed++;
+                slotIndex++;
             }
             else if (Char.IsPunctuation(pattern[i]) || Char.IsLetter(pattern[i]))
             {
@@ -1164,12 +1164,12 @@ public class QuestionManager : Singleton<QuestionManager>
         if (!Singleton<QuestionManager>.Instance.GetActiveQuestionData().hasProp)
             return false;
 
-        bool visible = !(answerStatus[activeQuestionID].GetRevealedClueVOX());
+        bool freshlyRevealed = !(answerStatus[activeQuestionID].GetRevealedClueVOX());
 
-        Singleton<ClueManager>.Instance.RevealClueVOX(visible);
+        Singleton<ClueManager>.Instance.RevealClueVOX(freshlyRevealed);
         answerStatus[activeQuestionID].SetRevealedClueVOX(true);
 
-        return visible;
+        return freshlyRevealed;
     }
 
     public void ShowParticleSystems()
@@ -1221,12 +1221,12 @@ public class QuestionManager : Singleton<QuestionManager>
             RectTransform cRTransform = textPattern.rectTransform;
             Vector3[] corners = new Vector3[4];
             cRTransform.GetWorldCorners(corners);
-            Vector3 localPoint = Vector3.zero;
-            if (RectTransformUtility.ScreenPointToWorldPointInRectangle(cRTransform, Input.mousePosition, textPattern.canvas.worldCamera, out localPoint))
+            Vector3 worldPoint = Vector3.zero;
+            if (RectTransformUtility.ScreenPointToWorldPointInRectangle(cRTransform, Input.mousePosition, textPattern.canvas.worldCamera, out worldPoint))
             {
                 float min_dist = float.MaxValue;
 
-                float space = (corners[1].y - corners[0].y) / 4f;
+                float y_space = (corners[1].y - corners[0].y) / 4f;
                 float x_space = (corners[3].x - corners[0].x) / 15.5f;
                                     
                 string str = stResult;
@@ -1245,11 +1245,11 @@ public class QuestionManager : Singleton<QuestionManager>
 
                     for (int j = 0; j < lines[i].Length; j++)
                     {
-                        Vector3 posx = new Vector3(j * x_space, ((float)lines.Length - i - 0.5f) * space, 0);
-                        posx.x -= ((float)lines[i].Length * 0.5f - 0.5f) * x_space;
+                        Vector3 posx = new Vector3(j * x_space, (lines.Length - i - 0.5f) * y_space, 0);
+                        posx.x -= (lines[i].Length * 0.5f - 0.5f) * x_space;
                         posx += (corners[3] + corners[0]) / 2f;
                                                     
-                        float curr_dist = (posx - localPoint).magnitude;
+                        float curr_dist = (posx - worldPoint).magnitude;
 
                         if (curr_dist < min_dist && curr_dist < 0.4f)
                         {

@@ -93,8 +93,8 @@ public class RotateObject : MonoBehaviour
             currentRotation = Vector3.SmoothDamp(currentRotation, vTargetRotation, ref vTargetRotVelocity, 0.1f);
             objectToRotate.transform.rotation = Quaternion.Euler(currentRotation);
 
-            float rd = (vTargetRotation - currentRotation).magnitude;
-            if (rd < 0.1f)
+            float distanceToTarget = (vTargetRotation - currentRotation).magnitude;
+            if (distanceToTarget < 0.1f)
             {
                 this.rotationRate = Vector3.zero;
                 gotoTargetRotation = false;
@@ -111,11 +111,11 @@ public class RotateObject : MonoBehaviour
                 // and swipeTopNorm.
                 fakePos.y /= Screen.height;
 
-                float isMenu = swipeBottomNorm;
-                if (inQuestionMode) isMenu = swipeBottomNormKB;             // if in question mode, only need to get past the keyboard
+                float swipeBottom = swipeBottomNorm;
+                if (inQuestionMode) swipeBottom = swipeBottomNormKB;             // if in question mode, only need to get past the keyboard
                 // A drag starts only inside this vertical band, so presses on menus or the
                 // keyboard do not spin the model.
-                if (fakePos.y > isMenu && fakePos.y < swipeTopNorm)
+                if (fakePos.y > swipeBottom && fakePos.y < swipeTopNorm)
                 {                       // if we press the mouse but below a threshold we don't rotate
                     autoRotateTimer = 0;
                     isRotating = true;                                      // set rotation flag to true
@@ -329,8 +329,6 @@ public class RotateObject : MonoBehaviour
             gotoTargetRotation = true;
             vTargetRotation = new Vector3(0, angle, 0);
             vTargetRotVelocity = Vector3.zero;
-            // Targets 360 rather than 0; with y wrapped by % 360 the model finishes the turn it
-            // was making in the positive direction.
             objectToRotate.transform.rotation = Quaternion.Euler(currentRotation);
         }
     }

@@ -112,15 +112,15 @@ public class RoundCard : MonoBehaviour
     void ProcessCardColor()
     {
         // colorCard needs at least three entries: 0 unanswered, 1 answered, 2 locked.
-        int col = starsRevealed > 0 ? 1 : 0;
+        int colorIndex = starsRevealed > 0 ? 1 : 0;
         if (starsRevealed == -1)
         {
-            col = 2;
+            colorIndex = 2;
         }
 
         if (cardBackground != null)
         {
-            cardBackground.color = colorCard[col];
+            cardBackground.color = colorCard[colorIndex];
         }
     }
 

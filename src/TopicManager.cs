@@ -82,12 +82,12 @@ public class TopicManager : Singleton<TopicManager>
 						//---------------------
 
 
-						string[] line = topicData.text.Split (new string[]{"\r\n", "\r", "\n"}, StringSplitOptions.RemoveEmptyEntries);
+						string[] lines = topicData.text.Split (new string[]{"\r\n", "\r", "\n"}, StringSplitOptions.RemoveEmptyEntries);
 			
 						// Starts at 1 to skip the header row; rows without exactly two comma
 						// fields, such as titles with commas, are dropped.
-						for (int i = 1; i < line.Length; i++) {
-								string[] fields = line [i].Split (new char[] { ',' });
+						for (int i = 1; i < lines.Length; i++) {
+								string[] fields = lines [i].Split (new char[] { ',' });
 				
 								if (fields.Length == 2) {
 										TopicData td = new TopicData ();
@@ -116,10 +116,10 @@ public class TopicManager : Singleton<TopicManager>
 
 				TextAsset topicData = Resources.Load ("TopicsV3") as TextAsset;
 		
-				string[] line = topicData.text.Split (new string[]{"\r\n", "\r", "\n"}, StringSplitOptions.RemoveEmptyEntries);
+				string[] lines = topicData.text.Split (new string[]{"\r\n", "\r", "\n"}, StringSplitOptions.RemoveEmptyEntries);
 		
-				for (int i = 1; i < line.Length; i++) {
-						string[] fields = line [i].Split (new char[] { ',' });
+				for (int i = 1; i < lines.Length; i++) {
+						string[] fields = lines [i].Split (new char[] { ',' });
 			
 						if (fields.Length == 2) {
 								TopicData td = new TopicData ();
