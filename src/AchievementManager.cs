@@ -40,7 +40,7 @@ public class AchievementManager : Singleton< AchievementManager >
 	// Use this for initialization
 	void Awake ()
 	{
-		UnityEngine.SocialPlatforms.GameCenter.GameCenterPlatform.ShowDefaultAchievementCompletionBanner(true);
+		GameCenterPlatform.ShowDefaultAchievementCompletionBanner(true);
 		
 		SetupAchievements();
 	}

@@ -181,7 +181,7 @@ public class AnalyticsManager : Singleton< AnalyticsManager >
 			string EventName = "SessionDataClues";
 			var ParamData = new Dictionary<string,object>();
 			ParamData.Add("clues0",session_CluesRevealed[0]);
-			ParamData.Add("clues1",session_CluesRevealed[01]);
+			ParamData.Add("clues1",session_CluesRevealed[1]);
 			ParamData.Add("clues2",session_CluesRevealed[2]);
 			ParamData.Add("clues3",session_CluesRevealed[3]);
 			ParamData.Add("cluesna0",session_CluesCannotAfford[0]);

@@ -143,7 +143,7 @@ public class AssetManager : Singleton<AssetManager> {
 			if(!string.IsNullOrEmpty(www.error))
 			{
 				if (debug_am) {
-					Debug.Log ("$$$$$$$$$$www has an error " + www.error.ToString ());
+					Debug.Log ("$$$$$$$$$$www has an error " + www.error);
 				}
 				versionData.bundleVersion = -2;
 				yield break;

@@ -215,7 +215,7 @@ public class RoundManager : Singleton<RoundManager> {
 
 	private void InitRoundCards() {
 		if (roundCardContainer != null) {
-			RoundCard[] cards = (RoundCard[])roundCardContainer.GetComponentsInChildren<RoundCard>(true);
+			RoundCard[] cards = roundCardContainer.GetComponentsInChildren<RoundCard>(true);
 			foreach (RoundCard card in cards) {
 				roundCards.Add (card);
 			}

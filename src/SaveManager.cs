@@ -219,11 +219,11 @@ public class SaveManager : Singleton<SaveManager> {
 	}
 
 	public string GetSavedAS() {
-		return Trollpants.CloudOnce.CloudVariables.QuestionStatusCloud;
+		return CloudVariables.QuestionStatusCloud;
 	}
 
 	public int GetSavedTC() {
-		return Trollpants.CloudOnce.CloudVariables.TokenCountCloud;
+		return CloudVariables.TokenCountCloud;
 	}
 
 

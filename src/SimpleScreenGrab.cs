@@ -21,7 +21,7 @@ public class SimpleScreenGrab : MonoBehaviour
 
 		// Strips "~", spaces and dots. Example: "A. B~C" at 1080x1920, scale 2, index 0 gives
 		// "ABC_1080x1920_x2_0.png".
-		string title = (string)qd.answer;
+		string title = qd.answer;
 
 		title = title.Replace("~", string.Empty);
 		title = title.Replace(" ", string.Empty);

@@ -83,7 +83,7 @@ public class UITransitions : MonoBehaviour
 						if (modeOffsetOverridesDictionary [targetGameMode].aspectCorrect) {
 							// Maps aspect 9:16 to 0 and 3:4 to 1; 0.6875, halfway between, gives
 							// 0.5 and the midpoint of vOffset and vOffset2.
-							float aspect = (float)Screen.width / (float)Screen.height;
+							float aspect = (float)Screen.width / Screen.height;
 								aspect -= val_9_16;
 								aspect /= (val_3_4 - val_9_16);
 								aspect = Mathf.Clamp (aspect, 0, 1); //0=default 9_16 , 1 = tablet 3_4
