@@ -11,7 +11,7 @@ using static Tests.TestKit;
 
 namespace Tests
 {
-    /// One test a job of the game, through the scene as host/ builds it.
+    /// The game's play, through the scene as host/ builds it.
     public class PlayTests
     {
         static QuestionManager Questions { get { return Singleton<QuestionManager>.Instance; } }

@@ -11,7 +11,7 @@ using static Tests.TestKit;
 
 namespace Tests
 {
-    /// One test a job of the game's screens, through the scene as host/ builds it.
+    /// The game's screens, through the scene as host/ builds it.
     public class ScreenTests
     {
         static QuestionManager Questions { get { return Singleton<QuestionManager>.Instance; } }

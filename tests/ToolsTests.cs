@@ -9,7 +9,7 @@ using Object = UnityEngine.Object;
 
 namespace Tests
 {
-    /// The tools' scene (jobs 22-24) in a working folder of its own: the Windows paths are in it.
+    /// The tools' scene in a working folder of its own: the Windows paths are in it.
     public class ToolsTests : IDisposable
     {
         readonly string dir = Path.Combine(Path.GetTempPath(), "toolstest-" + Guid.NewGuid().ToString("N"));
