@@ -182,10 +182,8 @@ public class ProcessPalettes : MonoBehaviour
         TextAsset t = (TextAsset)Resources.Load(info[0]);
         if (t == null)
             Debug.LogError("Error in " + filename[loadIndex]);
-        Stream mstream = new MemoryStream(t == null ? new byte[0] : t.bytes);
-        BinaryReader bRead = new BinaryReader(mstream);
         List<Color> colorList = new List<Color>();
-        MagicaVoxelData[] data = t == null ? null : FromMagica(bRead, ref colorList);
+        MagicaVoxelData[] data = t == null ? null : FromMagica(new BinaryReader(new MemoryStream(t.bytes)), ref colorList);
         Vector3 pos = Vector3.zero;
         Vector2 min = new Vector2(float.MaxValue, float.MaxValue);
         Vector2 max = new Vector2(float.MinValue, float.MinValue);
@@ -335,11 +333,10 @@ public class ProcessPalettes : MonoBehaviour
         // Starts a run with a cleared 512x512 sheet from its top-left cell; loadIndex is -1 so the
         // first LoadNextVoxel loads entry 0.
         bigTexture = new Texture2D(512, 512, TextureFormat.ARGB32, false);
-        Color clear = Color.clear;
         Color[] cols = new Color[512 * 512];
         for (int i = 0; i < 512 * 512; i++)
         {
-            cols[i] = clear;
+            cols[i] = Color.clear;
         }
         bigTexture.SetPixels(cols);
         row = (512 / ySpace) - 1;
